@@ -524,6 +524,7 @@ namespace TELRELIN.Network
         /// </summary>
         C2A_InputContinueCode = 1106407728u,
         A2C_InputContinueCode = 1282025476u,
+        A2C_ServerError = 1290118563u,
         C2A_CheckContinueCode = 1074532503u,
         A2C_CheckContinueCode = 3568051039u,
         A2M_DelCharacter = 2168686296u,
