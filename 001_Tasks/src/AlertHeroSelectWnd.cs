@@ -1,10 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Oblefen.Tasks;
-using TELRELIN.GameData;
+using FY.GameData;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 using TELRELIN.Network;
-using TELRELIN.NetworkTasks;
+using FY.NetworkTasks;
 
 /// <summary>
 /// Hero picker pop-up; only one instance exists at a time, held in self.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TELRELIN.GameData;
+using FY.GameData;
 using Oblefen.Tasks;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 

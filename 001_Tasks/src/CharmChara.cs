@@ -1,4 +1,3 @@
-using Oblefen.WWWRes;
 using FY.GameData;
 using UnityEngine;
 

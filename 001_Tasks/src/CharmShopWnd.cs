@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Oblefen.Tasks;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using TELRELIN.GameData;
-using TELRELIN.NetworkTasks;
+using FY.GameData;
+using FY.NetworkTasks;
 using TELRELIN.Network;
 
 /// <summary>
@@ -56,7 +56,7 @@ public class CharmShopWnd : GeneralWnd<CharmShopWnd>
     private int m_nindexLimit;
     private bool m_bShow = false;
     private bool m_bIsMoving = false;
-    private TELRELIN.GameData._SHOPDATA_[] m_ShopDatas;
+    private FY.GameData._SHOPDATA_[] m_ShopDatas;
 
     /// <summary>
     /// Duration in seconds of one page-turn animation, despite the name.

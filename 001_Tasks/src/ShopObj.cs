@@ -2,7 +2,6 @@ using UnityEngine;
 using FY;
 using FY.GameData;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
-using UnityUIExtend;
 
 /// <summary>
 /// One shop entry: fills its labels from a shop record, checks the player can pay in the entry's

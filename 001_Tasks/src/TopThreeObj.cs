@@ -1,5 +1,5 @@
 using UnityEngine;
-using TELRELIN.GameData;
+using FY.GameData;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 
 public class TopThreeObj : MonoBehaviour

@@ -32,7 +32,7 @@ public class UIAtlas : MonoBehaviour { }
 
 public class UISprite : UIWidget
 {
-    public UIAtlas atlas;
+    [NonSerialized] public UIAtlas atlas;
     public string spriteName = string.Empty;
     public float fillAmount = 1f;
     /// <summary>The sprite's borders (left, bottom, right, top).</summary>

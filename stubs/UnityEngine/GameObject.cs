@@ -65,6 +65,15 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The components of that type the object holds (never adds one).</summary>
+        public T[] GetComponents<T>() where T : class
+        {
+            List<T> list = new List<T>();
+            foreach (Component c in m_Components)
+                if (!c.m_Destroyed && c is T) list.Add(c as T);
+            return list.ToArray();
+        }
+
         public T GetComponentInChildren<T>() where T : class
         {
             T found = Find<T>(this);
