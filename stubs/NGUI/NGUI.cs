@@ -2,6 +2,7 @@
 // work on the engine stand-in (text, sprites, grids, panels, sliders, tweens and click events).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -97,7 +98,7 @@ public class UIGrid : MonoBehaviour
         List<Transform> list = new List<Transform>();
         for (int i = 0; i < transform.childCount; i++)
             if (transform.GetChild(i).gameObject.activeSelf) list.Add(transform.GetChild(i));
-        if (sorted) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+        if (sorted) list = list.OrderBy(t => t.name, StringComparer.Ordinal).ToList();
         for (int i = 0; i < list.Count; i++)
         {
             float z = list[i].localPosition.z;
