@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using FY.NetworkTasks;
+using Oblefen.Tasks;
+using TELRELIN.Network;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Records what the game sends, and sends it on as the real task does.</summary>
+public class RecordingNetworkTask : NetworkTask
+{
+    public List<object> Sent = new List<object>();
+    public RecordingNetworkTask() : base(0) { }
+    public override object HandleMessage(FY.Tasks.Base.Message msg)
+    {
+        if (msg.ID == 1) Sent.Add(msg.Param);
+        return base.HandleMessage(msg);
+    }
+}
+
+/// <summary>The game started as the example host starts it, in this process, with a fresh scene.</summary>
+public static class Game
+{
+    public static GameServer Server;
+    public static RecordingNetworkTask Net;
+
+    public static int FreePort()
+    {
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    /// <summary>A new server stand-in on the port the game's connection data names.</summary>
+    public static GameServer StartServer(Action<GameServer> setup = null)
+    {
+        StopServer();
+        Server = new GameServer(17001, FreePort());
+        if (setup != null) setup(Server);
+        Server.Start();
+        return Server;
+    }
+
+    public static void StopServer()
+    {
+        if (Server != null) Server.Stop();
+        Server = null;
+    }
+
+    public static void Start(string country = "TW", string channel = "NONE", string platform = "0", bool keepPrefs = false)
+    {
+        GData.ReleaseAllTask();
+        Engine.Reset();
+        NetworkTask.m_C2M_Queue.Clear();
+        NetworkTask.m_C2M_BackupList.Clear();
+        TitleTask.m_lLoginID = 0;
+        TitleWnd.m_CurrentConnection = null;
+        BuyPointWnd.m_Iabs.Clear();
+        MarqueeWnd.m_Marquees.Clear();
+        GData.PlayerParams = new PlayerParams();
+        if (!keepPrefs)
+        {
+            PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+        }
+        Host.FrameSleep = 2;
+        Host.Start(new[] { country, channel, platform });
+        Host.Frames(3);
+        Until(() => WWWResLoader.m_Agreement.isDone, "the agreement text");
+        GData.ReleaseTask(GData.GetTask(FY.Tasks.Base.TaskType.NetworkTask));
+        Net = new RecordingNetworkTask();
+        GData.AddTask(Net);
+        Host.Frames(2);
+    }
+
+    public static void Run(string line)
+    {
+        StringWriter w = new StringWriter();
+        Host.Execute(line, w);
+        Assert.True(w.ToString() == string.Empty, w.ToString());
+    }
+
+    /// <summary>Runs frames until the condition holds (fails after about five seconds).</summary>
+    public static void Until(Func<bool> condition, string what)
+    {
+        for (int i = 0; i < 2500 && !condition(); i++) Host.Frames(1);
+        Assert.True(condition(), "never: " + what);
+    }
+
+    public static string Text(string path)
+    {
+        GameObject go = Host.Find(path);
+        Assert.True(go != null, "no " + path);
+        return go.GetComponent<UILabel>().text;
+    }
+
+    public static bool Shown(string path)
+    {
+        return Host.Find(path) != null;
+    }
+
+    public static T Sent<T>() where T : class
+    {
+        for (int i = Net.Sent.Count - 1; i >= 0; i--)
+            if (Net.Sent[i] is T) return (T)Net.Sent[i];
+        return null;
+    }
+
+    /// <summary>Logs in from the title window's button and waits for the main screen.</summary>
+    public static void Login()
+    {
+        Until(() => Shown("TitleWnd/m_LoginBtn"), "title window");
+        Run("click TitleWnd/m_LoginBtn");
+        Until(() => MainTask.m_MainTask != null && GData.PlayerParams.m_Heros.Count > 0, "main screen with the player's data");
+    }
+}
