@@ -226,7 +226,7 @@ namespace UnityEngine
             {
                 if (ReferenceEquals(t, null)) return false;
                 string part = parts[i];
-                if (part != t.name && part != PathName(t.gameObject)) return false;
+                if (part != t.name && part != PathName(t.gameObject) && part != t.name + "#0") return false;
                 t = t.parent;
             }
             return true;
