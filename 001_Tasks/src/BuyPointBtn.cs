@@ -18,10 +18,10 @@ public class BuyPointBtn : MonoBehaviour
 
     void Start()
     {
-        UIEventListener.Get(gameObject).onClick = OnClick;
+        UIEventListener.Get(gameObject).onClick = OnBuyBtn;
     }
 
-    void OnClick(GameObject go)
+    void OnBuyBtn(GameObject go)
     {
         m_BuyPointWnd.OnBuyPoint(m_IabData);
     }

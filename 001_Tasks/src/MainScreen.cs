@@ -33,6 +33,11 @@ public class MainScreen : MonoBehaviour
     public GameObject m_ShopStreetBtn;
     public GameObject m_RandomShopBtn;
     public GameObject m_QuestBtn;
+    public GameObject m_PvPReviewBtn;
+    public GameObject m_RankingBtn;
+    public GameObject m_HeroSelectBtn;
+    public UIGrid m_PvPReviewGrid;
+    public TopThreeObj[] m_TopThree;
 
     private float m_fSlideTime = 0.2f;
 
@@ -58,6 +63,9 @@ public class MainScreen : MonoBehaviour
         UIEventListener.Get(m_ShopStreetBtn).onClick = OpenShopStreetWnd;
         UIEventListener.Get(m_RandomShopBtn).onClick = OpenRandomShopWnd;
         UIEventListener.Get(m_QuestBtn).onClick = OpenQuestWndList;
+        UIEventListener.Get(m_PvPReviewBtn).onClick = go => FY.NetworkTasks.NetworkTask.PostPacket(new C2M_GetPvPReview());
+        UIEventListener.Get(m_RankingBtn).onClick = go => FY.NetworkTasks.NetworkTask.PostPacket(new C2M_LoadLevelRankTable());
+        UIEventListener.Get(m_HeroSelectBtn).onClick = OpenHeroSelect;
         ChangeTitleAndBg(501, "mainscreen_title", "mainscreen_bg", "ui01");
     }
 
@@ -117,6 +125,49 @@ public class MainScreen : MonoBehaviour
         }
         m_BackKeys.AddWnd(BackKeys.BackBtnType.MAIN_WND, BackKeys.BackBtnType.QUEST_LIST_WND);
         m_QuestWndList.ObjShow(true);
+    }
+
+    void OpenHeroSelect(GameObject go)
+    {
+        m_BackKeys.AddWnd(BackKeys.BackBtnType.MAIN_WND, BackKeys.BackBtnType.HERO_SELECT_WND);
+        AlertHeroSelectWnd.Create(transform, new Vector3(0, 0, -1000), HeroSelectWnd.WndSize.ROWS_4, 1, HeroSelectWnd.HeroNumType.ALL, OnHeroSelected, HeroSelectWnd.FilterType.NONE);
+    }
+
+    void OnHeroSelected(List<DB_HERO_DATA> heroes)
+    {
+        List<string> names = new List<string>();
+        foreach (DB_HERO_DATA hero in heroes)
+        {
+            _HERODATA_ data = _HERODATA_.GetData(hero.uXID);
+            names.Add(data == null ? hero.uXID.ToString() : data.pName);
+        }
+        AlertWnd.Create(GData.m_MainPanel.transform, new Vector3(0, 0, -1500), string.Join("\n", names.ToArray()), null);
+    }
+
+    /// <summary>
+    /// 戰報: one PvPReviewObj a report, the newest first.
+    /// </summary>
+    public void ShowPvPReview(PVP_REVIEW_DATA[] reviews)
+    {
+        for (int i = m_PvPReviewGrid.transform.childCount - 1; i >= 0; --i)
+            DestroyImmediate(m_PvPReviewGrid.transform.GetChild(i).gameObject);
+        foreach (PVP_REVIEW_DATA review in reviews)
+            PvPReviewObj.Create(m_PvPReviewGrid.transform, Vector3.zero, review);
+        m_PvPReviewGrid.Reposition();
+    }
+
+    /// <summary>
+    /// 等級排行: the top three.
+    /// </summary>
+    public void ShowLevelRanking(RANKING_DATA[] ranks)
+    {
+        for (int i = 0; i < 3; ++i)
+        {
+            if (i < ranks.Length)
+                m_TopThree[i].SetData(ranks[i].uHeroID, ranks[i].pName, string.Format(_STRINGDATA_.GetString(503), ranks[i].nLevel), _STRINGDATA_.GetString(5270), ranks[i].nLevel.ToString());
+            else
+                m_TopThree[i].SetData(0, string.Empty, string.Empty, string.Empty, string.Empty);
+        }
     }
     #endregion
 
@@ -261,6 +312,7 @@ public class BackKeys : MonoBehaviour
         QUEST_LIST_WND,
         QUEST_WND,
         EVENTBOOKWND,
+        HERO_SELECT_WND,
     }
 
     public static BackKeys self;
@@ -315,6 +367,10 @@ public class BackKeys : MonoBehaviour
             case BackBtnType.BUY_POINT_WND: BuyPointWnd.DestroyWnd(); break;
             case BackBtnType.FRIEND_WND: FriendWnd.DestroyWnd(); break;
             case BackBtnType.ANNOUNCE_WND: AnnounceWnd.DestroyWnd(); break;
+            case BackBtnType.HERO_SELECT_WND:
+                if (AlertHeroSelectWnd.self != null)
+                    Destroy(AlertHeroSelectWnd.self.gameObject);
+                break;
             case BackBtnType.DRAW_CARD_WND:
                 if (screen.m_DrawCardWnd != null)
                     Destroy(screen.m_DrawCardWnd.gameObject);

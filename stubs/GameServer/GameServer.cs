@@ -294,6 +294,25 @@ public class GameServer
                 break;
             case C2M_BSGameCheckConnect.Protocol_ID:
                 break;
+            case C2M_GetPvPReview.Protocol_ID:
+                {
+                    if (s.Player == null) break;
+                    // One attack with its battle, one defence without.
+                    PVP_CREATE_BATTLE battle = new PVP_CREATE_BATTLE { cPlayerHeros = s.Player.Heros.ToArray(), cDefenderHeros = new[] { new DB_HERO_DATA { uXID = 3, nLevel = 7, uWeapon = 401 } }, uPlayerTechDataIDs = new uint[] { 1 }, uDefenderTechDataIDs = new uint[] { 2 }, nSeed = 4242 };
+                    Send(s, new M2C_GetPvPReview { cReviews = new[] {
+                        new PVP_REVIEW_DATA { lTime = DateTime.Now.AddMinutes(-181).Ticks, sNameString = "Rival", bResult = true, iRankingInt = 12, pBattle = Convert.ToBase64String(battle.Pack()), uMainHeroID = 3 },
+                        new PVP_REVIEW_DATA { lTime = DateTime.Now.AddMinutes(-2 * 24 * 60 - 1).Ticks, sNameString = "Raider", bResult = false, iRankingInt = 4, pBattle = string.Empty, uMainHeroID = 2 } } });
+                    break;
+                }
+            case C2M_LoadLevelRankTable.Protocol_ID:
+                {
+                    if (s.Player == null) break;
+                    Send(s, new M2C_LoadLevelRankTable { cRanks = new[] {
+                        new RANKING_DATA { uHeroID = 3, pName = "Champion", nLevel = 80 },
+                        new RANKING_DATA { uHeroID = 2, pName = "Runner", nLevel = 75 },
+                        new RANKING_DATA { uHeroID = s.Player.Heros[0].uXID, pName = s.Player.Self.pName, nLevel = s.Player.Self.nLevel } } });
+                    break;
+                }
         }
         return true;
     }

@@ -135,6 +135,20 @@ namespace Oblefen.Tasks
                         RefreshAllBuyItemWnd();
                         break;
                     }
+                case M2C_GetPvPReview.Protocol_ID:
+                    {
+                        M2C_GetPvPReview p = new M2C_GetPvPReview();
+                        p.Unpack(protocol.Data);
+                        MainScreen.self.ShowPvPReview(p.cReviews);
+                        break;
+                    }
+                case M2C_LoadLevelRankTable.Protocol_ID:
+                    {
+                        M2C_LoadLevelRankTable p = new M2C_LoadLevelRankTable();
+                        p.Unpack(protocol.Data);
+                        MainScreen.self.ShowLevelRanking(p.cRanks);
+                        break;
+                    }
                 case M2C_BSGameBilling.Protocol_ID:
                     {
                         M2C_BSGameBilling p = new M2C_BSGameBilling();
