@@ -226,7 +226,8 @@ namespace UnityEngine
             {
                 if (ReferenceEquals(t, null)) return false;
                 string part = parts[i];
-                if (part != t.name && part != PathName(t.gameObject) && part != t.name + "#0") return false;
+                string pathName = PathName(t.gameObject);
+                if (part != t.name && part != pathName && !(pathName == t.name && part == t.name + "#0")) return false;
                 t = t.parent;
             }
             return true;
