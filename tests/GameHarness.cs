@@ -90,7 +90,10 @@ public static class Game
     public static void Until(Func<bool> condition, string what)
     {
         for (int i = 0; i < 2500 && !condition(); i++) Host.Frames(1);
-        Assert.True(condition(), "never: " + what);
+        if (condition()) return;
+        NetworkTask net = (NetworkTask)GData.GetTask(FY.Tasks.Base.TaskType.NetworkTask);
+        Assert.True(false, "never: " + what + " (title " + (GData.GetTask(FY.Tasks.Base.TaskType.TitleTask) != null) + ", main " + (MainTask.m_MainTask != null)
+            + ", net " + (net == null ? "none" : net.ConnectStatus.ToString()) + ", queue " + NetworkTask.m_C2M_Queue.Count + ", backups " + NetworkTask.m_C2M_BackupList.Count + ", sent " + (Net == null ? "" : string.Join(",", Net.Sent.ConvertAll(x => x.GetType().Name))) + ")");
     }
 
     public static string Text(string path)
@@ -110,6 +113,20 @@ public static class Game
         for (int i = Net.Sent.Count - 1; i >= 0; i--)
             if (Net.Sent[i] is T) return (T)Net.Sent[i];
         return null;
+    }
+
+    public static void LoggedIn(string country = "TW", string channel = "NONE", Action<GameServer> setup = null)
+    {
+        StartServer(setup);
+        Start(country, channel);
+        Login();
+    }
+
+    /// <summary>The text of the newest note on the screen.</summary>
+    public static string Note()
+    {
+        GameObject note = Host.Find("Panel/NoteObj");
+        return note == null ? null : note.GetComponent<UILabel>().text;
     }
 
     /// <summary>Logs in from the title window's button and waits for the main screen.</summary>

@@ -106,9 +106,21 @@ public class NetworkTests
         Assert.True(signal.WaitOne(5000));
         Assert.Equal("Refused " + port, log[0]);
 
-        // A time-out shorter than any connect can take.
-        Client(log, new List<ProtocolBase>(), signal).Connect("127.0.0.1", port, 0f);
+        // A listener whose queue is full drops new connects, so they wait until the time-out.
+        listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start(1);
+        port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        List<TcpClient> fillers = new List<TcpClient>();
+        for (int i = 0; i < 16; i++)
+        {
+            TcpClient filler = new TcpClient();
+            fillers.Add(filler);
+            if (!filler.ConnectAsync("127.0.0.1", port).Wait(300)) break;
+        }
+        Client(log, new List<ProtocolBase>(), signal).Connect("127.0.0.1", port, 0.5f);
         Assert.True(signal.WaitOne(5000));
-        Assert.StartsWith("TimedOut", log[1]);
+        Assert.Equal("TimedOut " + port, log[1]);
+        fillers.ForEach(f => f.Close());
+        listener.Stop();
     }
 }

@@ -53,6 +53,7 @@ namespace FY.NetworkTasks
         private static GameObject m_ConnectingObject;
 
         private AsyncTcpClient m_Client = new AsyncTcpClient();
+        private TcpEndPoint m_EndPoint;             // events of an older connection are dropped
         private readonly Queue<Action> m_Events = new Queue<Action>();
         public ConnectStatus ConnectStatus = ConnectStatus.IDLE;
 
@@ -60,10 +61,16 @@ namespace FY.NetworkTasks
         {
             m_Client.Connected += (s, e) => Post(() =>
             {
+                if (e.remoteEndPoint != m_EndPoint)
+                    return;
                 ConnectStatus = e.result == ConnectedResult.Success ? ConnectStatus.Connected : ConnectStatus.FailedConnect;
                 Debug.Log("Connect " + e.remoteEndPoint + ": " + e.result);
             });
-            m_Client.Disconnected += (s, e) => Post(OnDisconnected);
+            m_Client.Disconnected += (s, e) => Post(() =>
+            {
+                if (e.remoteEndPoint == m_EndPoint)
+                    OnDisconnected();
+            });
             m_Client.Received += p => Post(() => OnReceived(p));
         }
 
@@ -99,14 +106,14 @@ namespace FY.NetworkTasks
                 case 20001:
                     {
                         MessageObject_ConnectServer server = (MessageObject_ConnectServer)msg.Param;
-                        lock (m_Events) m_Events.Clear();
                         ConnectStatus = ConnectStatus.Connecting;
                         m_Client.Connect(server.pIP, server.wPort, server.fTimeout);
+                        m_EndPoint = m_Client.RemoteEndPoint;
                         break;
                     }
                 case 20002:
-                    lock (m_Events) m_Events.Clear();
                     m_Client.Close();
+                    m_EndPoint = null;
                     ConnectStatus = ConnectStatus.IDLE;
                     break;
             }

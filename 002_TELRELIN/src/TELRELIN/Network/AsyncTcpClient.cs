@@ -72,6 +72,9 @@ namespace TELRELIN.Network
 
         public bool IsConnected { get { lock (m_Lock) return m_Stream != null; } }
 
+        /// <summary>The end point of the latest Connect; its events carry this same object.</summary>
+        public TcpEndPoint RemoteEndPoint { get { lock (m_Lock) return m_EndPoint; } }
+
         public void Connect(string address, int port, float timeoutSeconds)
         {
             Close();
