@@ -21,6 +21,11 @@ public class RecordingNetworkTask : NetworkTask
         if (msg.ID == 1) Sent.Add(msg.Param);
         return base.HandleMessage(msg);
     }
+    public override void Update()
+    {
+        if (ConnectStatus == ConnectStatus.Connected && MainTask.m_MainTask != null) Sent.AddRange(m_C2M_Queue);
+        base.Update();
+    }
 }
 
 /// <summary>The game started as the example host starts it, in this process, with a fresh scene.</summary>
@@ -92,7 +97,7 @@ public static class Game
         for (int i = 0; i < 2500 && !condition(); i++) Host.Frames(1);
         if (condition()) return;
         NetworkTask net = (NetworkTask)GData.GetTask(FY.Tasks.Base.TaskType.NetworkTask);
-        Assert.True(false, "never: " + what + " (title " + (GData.GetTask(FY.Tasks.Base.TaskType.TitleTask) != null) + ", main " + (MainTask.m_MainTask != null)
+        Assert.Fail("never: " + what + " (title " + (GData.GetTask(FY.Tasks.Base.TaskType.TitleTask) != null) + ", main " + (MainTask.m_MainTask != null)
             + ", net " + (net == null ? "none" : net.ConnectStatus.ToString()) + ", queue " + NetworkTask.m_C2M_Queue.Count + ", backups " + NetworkTask.m_C2M_BackupList.Count + ", sent " + (Net == null ? "" : string.Join(",", Net.Sent.ConvertAll(x => x.GetType().Name))) + ")");
     }
 

@@ -9,7 +9,7 @@ public static class Native
 {
     private static readonly List<string> s_TestPurchases = new List<string>();
 
-    /// <summary>For tests only: the store's next answers carry this purchase.</summary>
+    /// <summary>For tests only: the store's next answer carries this purchase.</summary>
     public static void AddPurchaseForTest(string sku, string json, string signature, string token)
     {
         s_TestPurchases.Add("{\"sku\":\"" + sku + "\",\"json\":\"" + json + "\",\"signature\":\"" + signature + "\",\"token\":\"" + token + "\"}");
@@ -18,6 +18,7 @@ public static class Native
     private static void Answer(string objectName, string method)
     {
         string answer = "{\"purchases\":[" + string.Join(",", s_TestPurchases) + "]}";
+        s_TestPurchases.Clear();
         Debug.Log("[store] answers " + objectName + "." + method + ": " + answer);
         GameObject target = GameObject.Find(objectName);
         if (target != null)
