@@ -12,7 +12,12 @@ public static class Native
     /// <summary>For tests only: the store's next answer carries this purchase.</summary>
     public static void AddPurchaseForTest(string sku, string json, string signature, string token)
     {
-        s_TestPurchases.Add("{\"sku\":\"" + sku + "\",\"json\":\"" + json + "\",\"signature\":\"" + signature + "\",\"token\":\"" + token + "\"}");
+        s_TestPurchases.Add("{\"sku\":" + Quote(sku) + ",\"json\":" + Quote(json) + ",\"signature\":" + Quote(signature) + ",\"token\":" + Quote(token) + "}");
+    }
+
+    private static string Quote(string s)
+    {
+        return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
     }
 
     private static void Answer(string objectName, string method)
