@@ -107,13 +107,7 @@ public class BuyPointTests : IDisposable
     [Fact]
     public void JapanShowsTheLawPageAndThePointCheck()
     {
-        Game.StartServer();
-        Game.Start("JP");
-        PlayerPrefs.SetString("ESTSAgreement", FY.Utility.GetMD5Hash(WWWResLoader.m_Agreement.text));
-        Game.Login();
-        Game.Run("click m_ShopStreetBtn");
-        Game.Run("click ShopStreetWnd/BuyPointBtn");
-        Host.Frames(1);
+        OpenBuyPoint("JP");
         Game.Run("click BuyPointWnd/m_BuyPointLawBtn");
         Game.Until(() => Game.Text("BuyPointLawWnd/m_Content") != string.Empty, "the law text");
         Assert.StartsWith("Points are sold", Game.Text("BuyPointLawWnd/m_Content"));

@@ -124,6 +124,8 @@ public static class Game
     {
         StartServer(setup);
         Start(country, channel);
+        if (country == "JP" || country == "JPT")
+            PlayerPrefs.SetString("ESTSAgreement", FY.Utility.GetMD5Hash(WWWResLoader.m_Agreement.text));
         Login();
     }
 
