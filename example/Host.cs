@@ -134,7 +134,14 @@ public static class Program
         while ((line = Console.ReadLine()) != null)
         {
             Console.WriteLine("> " + line);
-            if (!Host.Execute(line, Console.Out)) break;
+            try
+            {
+                if (!Host.Execute(line, Console.Out)) break;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("[exception] " + (e.InnerException ?? e));
+            }
         }
     }
 }

@@ -66,13 +66,16 @@ public class CharmAndRandomShopTests : IDisposable
     public void TheRandomShopMarksSoldOutSlotsAndGivesTheBlessingGiftAtThirtyPoints()
     {
         Game.LoggedIn();
-        GData.PlayerParams.m_DBShopFlag.lGetFlag = 1 | 4;
+        GData.PlayerParams.m_DBShopFlag.lGetFlag = 1 | 2;
         Game.Run("click m_RandomShopBtn");
         Host.Frames(1);
         bool[] soldOut = Enumerable.Range(0, 3).Select(i => Game.Shown("m_ShopObjPos#" + i + "/RandomShopObj/m_SaleOut")).ToArray();
-        Assert.Equal(new[] { true, false, true }, soldOut);
+        Assert.Equal(new[] { true, true, false }, soldOut);
         Assert.False(Host.Find("m_ShopObjPos#0/RandomShopObj/m_BuyBtn").GetComponent<Collider>().enabled);
         Assert.Equal("[FF0000]12[-]/30", Game.Text("RandomShopWnd/m_BlessingPoint"));
+        Game.Run("click m_ShopObjPos#2/RandomShopObj/m_BuyBtn");
+        Assert.Equal("Weapon", Game.Text("RandomShopWnd/m_SelectNumWnd/m_EquipTitle"));
+        Assert.Equal(3, Host.Find("m_SelectNumWnd/m_HeroEquipStatusArea#0").transform.childCount);
         Assert.StartsWith("Closes in 04:", Game.Text("RandomShopWnd/m_OpenTimeCounter"));
 
         Game.Run("click RandomShopWnd/m_GetGiftBtn");

@@ -70,6 +70,8 @@ public static class Game
         BuyPointWnd.m_Iabs.Clear();
         MarqueeWnd.m_Marquees.Clear();
         GData.PlayerParams = new PlayerParams();
+        foreach (var list in new[] { FY.GameData._SHOPDATA_.g_ShowList, FY.GameData._SHOPDATA_.g_PVPList, FY.GameData._SHOPDATA_.g_PVEList, FY.GameData._SHOPDATA_.g_CharmList, FY.GameData._SHOPDATA_.g_CharmCharaList, FY.GameData._SHOPDATA_.g_RandomShopList })
+            list.Clear();
         if (!keepPrefs)
         {
             PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");

@@ -167,8 +167,16 @@ namespace UnityEngine
         {
             MethodInfo m = FindMethod(b.GetType(), name);
             if (m == null || m.GetParameters().Length != 0) return;
-            object r = m.Invoke(b, null);
-            if (r is IEnumerator) b.StartCoroutine((IEnumerator)r);
+            try
+            {
+                object r = m.Invoke(b, null);
+                if (r is IEnumerator) b.StartCoroutine((IEnumerator)r);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As the engine does: the script's exception is logged and the frame goes on.
+                Debug.LogError(e.InnerException);
+            }
         }
 
         /// <summary>An instance method of the type or its bases, public or not, as the engine finds messages.</summary>

@@ -60,6 +60,7 @@ namespace Oblefen.Tasks
                         player.m_DBShopFlag = p.ShopFlag;
                         player.m_MyPvPBattleData = p.PvPData;
                         player.m_MyPvEBattleData = p.PvEData;
+                        FY.GameData._SHOPDATA_.RefreshTimeShop(player.GetServerTimeTicks());
                         RefreshAllBuyItemWnd();
                         break;
                     }
