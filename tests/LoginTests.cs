@@ -94,10 +94,10 @@ public class LoginTests : IDisposable
         Game.Until(() => Game.Shown("AlertWnd"), "alert");
         Host.Frames(1);
         Assert.Equal("A new version is out. Please update the app.", Game.Text("AlertWnd/m_Text"));
+        System.IO.TextWriter old = Console.Out;
         System.IO.StringWriter console = new System.IO.StringWriter();
         Console.SetOut(console);
-        Game.Run("click AlertWnd/m_OK");
-        Console.SetOut(new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        try { Game.Run("click AlertWnd/m_OK"); } finally { Console.SetOut(old); }
         Assert.Contains("[OpenURL] http://127.0.0.1/update", console.ToString());
     }
 
