@@ -25,11 +25,6 @@ namespace UnityEngine
             MethodInfo m = Engine.FindMethod(GetType(), methodName);
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in Engine.s_Coroutines) if (co.m_Owner == this) co.m_Done = true;
-        }
     }
 
     public class YieldInstruction { }

@@ -175,11 +175,5 @@ namespace UnityEngine
         {
             foreach (Transform t in m_Children.ToArray()) t.parent = null;
         }
-
-        public Transform Find(string n)
-        {
-            foreach (Transform t in m_Children) if (t.name == n) return t;
-            return null;
-        }
     }
 }

@@ -44,16 +44,7 @@ namespace UnityEngine
             if (original is Component) return copy.GetComponent(original.GetType());
             return copy;
         }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object o = Instantiate(original);
-            GameObject go = o is Component ? ((Component)o).gameObject : (GameObject)o;
-            go.transform.position = position;
-            return o;
-        }
     }
-
-    public struct Quaternion { public static readonly Quaternion identity = new Quaternion(); }
 
     public class Component : Object
     {

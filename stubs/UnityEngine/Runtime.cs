@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero { get { return new Vector2(0, 0); } }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public override string ToString() { return "(" + x + ", " + y + ")"; }
@@ -58,9 +57,8 @@ namespace UnityEngine
         /// <summary>Each frame of the loop advances the game clock by this much.</summary>
         public static float deltaTime = 1f / 30f;
         public static float time { get; private set; }
-        public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
-        internal static void BeginFrame() { frameCount++; time += deltaTime; }
+        internal static void BeginFrame() { time += deltaTime; }
     }
 
     public enum KeyCode { None, Escape, Return, Space, Backspace, Home, Menu, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z }
@@ -78,7 +76,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine("[log] " + message); }
-        public static void LogWarning(object message) { Console.WriteLine("[warning] " + message); }
         public static void LogError(object message) { Console.WriteLine("[error] " + message); }
     }
 
@@ -118,10 +115,8 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v; return Values.TryGetValue(key, out v) ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; Save(); }
         public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
         {
@@ -169,6 +164,5 @@ namespace UnityEngine
 
         public bool isDone { get { return m_Task.IsCompleted; } }
         public string text { get { return m_Task.IsCompletedSuccessfully ? m_Task.Result : string.Empty; } }
-        public string error { get { return m_Task.IsFaulted ? m_Task.Exception.InnerException.Message : null; } }
     }
 }
