@@ -8,7 +8,6 @@ public enum CTeamPos
 {
     CTP_MAIN = 0,
     MY = 0,
-    CTP_ENEMY = 1,
 }
 
 /// <summary>
@@ -17,14 +16,10 @@ public enum CTeamPos
 public class ProtoHero
 {
     public uint uXID;
-    public int nLevel;
-    public CTeamPos TeamPos;
 
     public ProtoHero(uint heroID, int level, CTeamPos teamPos)
     {
         uXID = heroID;
-        nLevel = level;
-        TeamPos = teamPos;
     }
 
     public _HEROGROUPDATA_ GroupData

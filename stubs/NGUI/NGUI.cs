@@ -69,11 +69,6 @@ public class UIImageButton : MonoBehaviour
     public string normalSprite;
     public string hoverSprite;
     public string pressedSprite;
-
-    void OnPress(bool pressed)
-    {
-        if (target != null) target.spriteName = pressed ? pressedSprite : normalSprite;
-    }
 }
 
 /// <summary>Lays its children out in the order of their names, one cell apart.</summary>
@@ -202,8 +197,6 @@ public abstract class UITweener : MonoBehaviour
     public float duration = 1f;
     [NonSerialized] public GameObject eventReceiver;
     public string callWhenFinished;
-    public delegate void OnFinished(UITweener tween);
-    public OnFinished onFinished;
     private float m_Factor;
     private bool m_Forward = true;
     private bool m_Playing;
@@ -230,7 +223,6 @@ public abstract class UITweener : MonoBehaviour
         if ((m_Forward && m_Factor >= 1f) || (!m_Forward && m_Factor <= 0f))
         {
             m_Playing = false;
-            if (onFinished != null) onFinished(this);
             if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
                 eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
         }
