@@ -28,7 +28,7 @@ public class BuyPointTests : IDisposable
     }
 
     [Fact]
-    public void TheStoreAnswersUnpaidAndAHeldReceiptIsSentInsteadOfANewPurchase()
+    public void TheStoreAnswersUnpaidAndAHeldReceiptIsSentInsteadOfANewPurchaseAndCreditedOnce()
     {
         OpenBuyPoint();
         Assert.Equal(new[] { "4294966995", "4294967195", "4294967265" }, Host.Find("BuyPointWnd/m_DragPanelGrid").GetComponentsInChildren<BuyPointBtn>().OrderBy(b => -b.transform.localPosition.y).Select(b => b.name));
@@ -37,22 +37,28 @@ public class BuyPointTests : IDisposable
         Assert.Null(Game.Sent<C2M_InAppBilling>());
         Assert.Equal(250, GData.PlayerParams.GetPoints());
 
-        BuyPointWnd.m_Iabs.Add(new BuyPointWnd.InAppBilling { pProduct = "point_30", pJson = "{\"productId\":\"point_30\"}", pSignature = "s1" });
+        BuyPointWnd.m_Iabs.Add(new BuyPointWnd.InAppBilling { pProduct = "point_30", pJson = "{\"productId\":\"point_30\",\"purchaseToken\":\"p1\"}", pSignature = "s1" });
         log = Captured(() => Game.Run("click m_DragPanelGrid/4294967265"));
         Assert.DoesNotContain("asked to buy", log);
         Game.Until(() => Game.Sent<C2M_InAppBilling>() != null, "the receipt");
         Game.Until(() => GData.PlayerParams.GetPoints() == 280 && BuyPointWnd.m_Iabs.Count == 0, "points credited, receipt dropped");
+
+        BuyPointWnd.m_Iabs.Add(new BuyPointWnd.InAppBilling { pProduct = "point_30", pJson = "{\"productId\":\"point_30\",\"purchaseToken\":\"p1\"}", pSignature = "s1" });
+        Game.Net.Sent.Clear();
+        Game.Run("click m_DragPanelGrid/4294967265");
+        Game.Until(() => Game.Sent<C2M_InAppBilling>() != null && BuyPointWnd.m_Iabs.Count == 0, "the same receipt answered");
+        Assert.Equal(280, GData.PlayerParams.GetPoints());
     }
 
     [Fact]
     public void APurchaseInTheStoresAnswerIsKeptAndSentWithItsSignature()
     {
         OpenBuyPoint();
-        BuyPointWnd.m_Iabs.Add(new BuyPointWnd.InAppBilling { pJson = "{\"productId\":\"point_100\"}", pSignature = "first", pToken = "t0" });
-        Native.AddPurchaseForTest("point_30", "{\"productId\":\"point_30\"}", "second", "t1");
+        BuyPointWnd.m_Iabs.Add(new BuyPointWnd.InAppBilling { pJson = "{\"productId\":\"point_100\",\"purchaseToken\":\"p0\"}", pSignature = "first", pToken = "p0" });
+        Native.AddPurchaseForTest("point_30", "{\"productId\":\"point_30\",\"purchaseToken\":\"p1\"}", "second", "p1");
         BuyPointWnd.m_Self.ObjShow(true);
         C2M_InAppBilling sent = BuyPointWnd.GetSendInAppBilling();
-        Assert.Equal(new[] { "{\"productId\":\"point_100\"}", "{\"productId\":\"point_30\"}" }, sent.pJson);
+        Assert.Equal(new[] { "{\"productId\":\"point_100\",\"purchaseToken\":\"p0\"}", "{\"productId\":\"point_30\",\"purchaseToken\":\"p1\"}" }, sent.pJson);
         Assert.Equal(new[] { "first", "second" }, sent.pSignature);
         Assert.True(Game.Shown("4294967265/m_ResendMark"));
         Assert.False(Game.Shown("4294966995/m_ResendMark"));
@@ -77,6 +83,23 @@ public class BuyPointTests : IDisposable
         Game.Until(() => Game.Sent<C2M_BSGameCheckConnect>() != null, "the connect check");
     }
 
+    [Theory]
+    [InlineData("CH", "BILIBILI")]
+    [InlineData("CHT", "SHAREJOY")]
+    public void BSGameChannelsLogInWithTheChannelUidAndPayWithIt(string country, string channel)
+    {
+        OpenBuyPoint(country, channel);
+        Assert.Equal("20001", Game.Sent<C2A_Login>().pAccount);
+        string log = Captured(() =>
+        {
+            Game.Run("click m_DragPanelGrid/4294967265");
+            Game.Until(() => Game.Sent<C2M_BSGameBilling>() != null, "the trade number");
+            Host.Frames(20);
+        });
+        Assert.Contains("[bsgame pay] T000001 30 uid 20001: not paid", log);
+        Assert.Equal(250, GData.PlayerParams.GetPoints());
+    }
+
     [Fact]
     public void CHLBuysNothing()
     {
@@ -96,6 +119,7 @@ public class BuyPointTests : IDisposable
         Game.Run("click BuyPointWnd/m_VIPHelpBtn");
         Host.Frames(1);
         Assert.Equal("VIP 1 benefits", Game.Text("VIPHelpWnd/m_VIPTitle"));
+        Assert.Equal("VIP " + last, Game.Text("VIPHelpWnd/m_PrevHint"));
         Game.Run("click VIPHelpWnd/m_PrevBtn");
         Assert.Equal("VIP " + last + " benefits", Game.Text("VIPHelpWnd/m_VIPTitle"));
         Assert.Equal("1", Game.Text("VIPHelpWnd/m_NextHint").Substring(4));

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using FY.NetworkTasks;
 using FY.Tasks.Base;
 using Oblefen.Tasks;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
@@ -35,6 +36,8 @@ public class CharmAndRandomShopTests : IDisposable
         Game.Run("drag CharmShopWnd 5 0");
         Host.Frames(15);
         Assert.Equal("Aria", Game.Text("CharmShopWnd/m_CharaName"));
+        Transform card = Host.Find("m_CharmObjGrid/4001").transform;
+        Assert.Single(Enumerable.Range(0, card.childCount), i => card.GetChild(i).name.StartsWith("FaceEffect_rank"));
         Game.Run("click m_NextCharaBtn");
         Host.Frames(15);
         Assert.Equal("Bran", Game.Text("CharmShopWnd/m_CharaName"));
@@ -86,6 +89,27 @@ public class CharmAndRandomShopTests : IDisposable
         Game.Run("click AlertYesNo/m_Yes");
         Game.Until(() => Game.Sent<C2M_BuyShopItem>() != null, "the gift request");
         Assert.Equal(new uint[] { 9100, 7, 1 }, new uint[] { Game.Sent<C2M_BuyShopItem>().uShopID, Game.Sent<C2M_BuyShopItem>().cCurrency, Game.Sent<C2M_BuyShopItem>().uCount });
+    }
+
+    [Fact]
+    public void ABoughtRandomSlotTurnsSoldOutAtOnceAndTheServerRefusesItAgain()
+    {
+        Game.LoggedIn();
+        Game.Run("click m_RandomShopBtn");
+        Host.Frames(1);
+        Game.Run("click m_ShopObjPos#0/RandomShopObj/m_BuyBtn");
+        Game.Run("click RandomShopWnd/m_SelectNumWnd/m_BuyBtn");
+        Game.Run("click AlertYesNo/m_Yes");
+        Game.Until(() => Game.Shown("m_ShopObjPos#0/RandomShopObj/m_SaleOut"), "slot 0 sold out");
+        Assert.Equal("[FF0000]22[-]/30", Game.Text("RandomShopWnd/m_BlessingPoint"));
+        Assert.Equal(240, GData.PlayerParams.GetPoints());
+
+        NetworkTask.PostPacket(Game.Sent<C2M_BuyShopItem>());
+        Game.Until(() => Game.Note() == "Not enough points.", "the refusal");
+        Assert.Equal(240, GData.PlayerParams.GetPoints());
+        Game.Run("key Escape");
+        Host.Frames(2);
+        Assert.False(Game.Shown("RandomShopWnd"));
     }
 
     [Fact]

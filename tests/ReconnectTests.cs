@@ -76,6 +76,20 @@ public class ReconnectTests : IDisposable
     }
 
     [Fact]
+    public void ACutConnectionRetriesAsTheSamePlayerWithEachMarqueeTextOnce()
+    {
+        Game.LoggedIn();
+        GData.PostMessage(TaskType.NetworkTask, 1, new CMD_Disconnect());
+        Game.Until(() => Game.Shown("AlertYesNo"), "the lost connection alert");
+        Host.Frames(1);
+        Game.Net.Sent.Clear();
+        Game.Run("click AlertYesNo/m_No");
+        Game.Until(() => Game.Sent<C2M_MapLogin>() != null && NetworkTask.m_C2M_BackupList.Count == 0 && NetworkTask.m_C2M_Queue.Count == 0, "the main data again");
+        Assert.Equal("Player1001", Game.Text("MainScreen/m_NameLabel"));
+        Assert.Equal("Welcome to the local server", Game.Text("MainScreen/m_MarqueeLabel"));
+    }
+
+    [Fact]
     public void AfterTheServerDropsRetryReconnectsBehindTheMainScreenAndSendsWhatWasWaiting()
     {
         Game.LoggedIn();

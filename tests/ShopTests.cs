@@ -99,13 +99,14 @@ public class ShopTests : IDisposable
     }
 
     [Fact]
-    public void TheAPWindowBuysOneOfTheChosenBreadAndShowsTheNewCount()
+    public void TheAPWindowBuysOneOfTheChosenBreadAndShowsTheNewCountAndFriendsToPush()
     {
-        Game.LoggedIn();
+        Game.LoggedIn(setup: s => s.FriendCanPushCount = 2);
         Game.Run("click m_ShopBtn");
         Host.Frames(10);
         Game.Run("click ShopWnd/m_DragPanelGrid/MenuBtn01#2");
         Host.Frames(10);
+        Assert.True(Game.Shown("RecoverApWnd/m_FriendBtn"));
         Assert.Equal("X0", Game.Text("RecoverApWnd/m_Ap50Num"));
         Game.Run("click RecoverApWnd/m_BuyBtns#1");
         Assert.Equal("Pay 50 points for 1 x Gold bread?", Game.Text("AlertYesNo/m_Text"));
@@ -138,9 +139,7 @@ public class ShopTests : IDisposable
     [InlineData("CH", 9, 0x00, "CharmShopBtn")]
     public void TheShopStreetShowsTheShopsItsRulesAllow(string country, int level, long switches, string shown)
     {
-        Game.LoggedIn(country, country == "CH" ? "UC" : "NONE");
-        GData.PlayerParams.m_SelfData.nLevel = level;
-        GData.PlayerParams.m_lSystemSwitch = switches;
+        Game.LoggedIn(country, country == "CH" ? "UC" : "NONE", s => { s.Level = level; s.SystemSwitch = switches; });
         Game.Run("click m_ShopStreetBtn");
         string[] optional = { "BuyPointBtn", "CharmShopBtn", "PVPShopBtn", "PVEShopBtn" };
         Assert.Equal(shown, string.Join(",", optional.Where(b => Game.Shown("ShopStreetWnd/" + b))));

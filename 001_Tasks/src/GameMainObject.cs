@@ -75,6 +75,7 @@ public class GameMainObject : MonoBehaviour
         GData.PlayerParams.m_ServerId = (string)settings["ServerId"];
         GData.PlayerParams.m_AppKey = (string)settings["AppKey"];
         GData.PlayerParams.m_AccessToken = (string)settings["AccessToken"];
+        GData.PlayerParams.m_Uid = (string)settings["Uid"];
         GData.PlayerParams.m_BSGameName = (string)settings["BSGameName"];
         if (((string)settings["FrontStartUrl"]) != string.Empty)
             WWWResLoader.WWW_FRONTSTART_URL = (string)settings["FrontStartUrl"];

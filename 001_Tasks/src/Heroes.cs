@@ -36,12 +36,15 @@ public class ProtoHero
 public class HeroDetailWnd : MonoBehaviour
 {
     /// <summary>
-    /// 英雄光效: the effect of the hero's rank, placed under the parent.
+    /// 英雄光效: the effect of the hero's rank, placed under the parent in place of the one there.
     /// </summary>
     public static GameObject SetFaceEffect(_HERODATA_ hero, Transform parent, Vector3 pos, bool bActive)
     {
         if (hero == null)
             return null;
+        for (int i = parent.childCount - 1; i >= 0; --i)
+            if (parent.GetChild(i).name.StartsWith("FaceEffect_rank"))
+                DestroyImmediate(parent.GetChild(i).gameObject);
         GameObject effect = GData.dataLoadManager.LoadObject("FaceEffect_rank" + hero.cRank, "ResDATA/EFFECT/");
         effect.transform.parent = parent;
         effect.transform.localPosition = pos;

@@ -465,7 +465,7 @@ public class AccChargeWnd
 }
 
 /// <summary>
-/// 跑馬燈: texts that the main screen scrolls.
+/// 跑馬燈: texts that the main screen scrolls, each once.
 /// </summary>
 public class MarqueeWnd
 {
@@ -474,7 +474,9 @@ public class MarqueeWnd
     public static void AddMarquee(string[] marquees)
     {
         if (marquees != null)
-            m_Marquees.AddRange(marquees);
+            foreach (string marquee in marquees)
+                if (!m_Marquees.Contains(marquee))
+                    m_Marquees.Add(marquee);
     }
 }
 

@@ -15,6 +15,7 @@ public class PlayerParams
     public string m_ServerId = "0";
     public string m_AppKey = string.Empty;
     public string m_AccessToken = string.Empty;
+    public string m_Uid = string.Empty;             // the channel account's numeric uid (BILIBILI, SHAREJOY)
     public string m_BSGameName = string.Empty;
 
     public string pAnnounce = string.Empty;

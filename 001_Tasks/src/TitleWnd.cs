@@ -63,6 +63,9 @@ public class TitleWnd : MonoBehaviour
         if (m_CurrentConnection == null)
             return;
         string token = PlayerPrefs.GetString("ESTSAccountToken" + PlayerPrefs.GetInt("ESTSServerIndex").ToString());
+        // These channels log in with the uid that the channel's sign-in gives.
+        if (GData.GetChannels() == GameMainObject.Channels.BILIBILI || GData.GetChannels() == GameMainObject.Channels.SHAREJOY)
+            token = GData.PlayerParams.m_Uid;
         m_TitleTask.CheckArgeement(m_CurrentConnection.id, token, string.Empty, string.Empty);
     }
 

@@ -38,22 +38,6 @@ public class VIPHelpWnd : GeneralWnd<VIPHelpWnd> {
         UIEventListener.Get(m_ConfirmBtn).onClick += OnClickConfirmBtn;
         UIEventListener.Get(m_PrevBtn).onClick += OnClickPrevBtn;
         UIEventListener.Get(m_NextBtn).onClick += OnClickNextBtn;
-        // TW has 7 levels but pages only 1 to 6 under the VIP switch; CH regions page 1 to 13.
-        switch ( GData.GetCountry() )
-        {
-            case GameMainObject.Country.FY:
-            case GameMainObject.Country.TW:
-            case GameMainObject.Country.TWT:
-            case GameMainObject.Country.JP:
-            case GameMainObject.Country.JPT:
-                m_VIPLvMax = 7;
-                break;
-            case GameMainObject.Country.CH:
-            case GameMainObject.Country.CHT:
-            case GameMainObject.Country.CHL:
-                m_VIPLvMax = 13;
-                break;
-    }
     }
 
     void OnClickConfirmBtn(GameObject go)
@@ -137,6 +121,22 @@ public class VIPHelpWnd : GeneralWnd<VIPHelpWnd> {
     public void Init()
     {
         m_VIPPage = GData.PlayerParams.GetVIPLevel();
+        // TW has 7 levels but pages only 1 to 6 under the VIP switch; CH regions page 1 to 13.
+        switch ( GData.GetCountry() )
+        {
+            case GameMainObject.Country.FY:
+            case GameMainObject.Country.TW:
+            case GameMainObject.Country.TWT:
+            case GameMainObject.Country.JP:
+            case GameMainObject.Country.JPT:
+                m_VIPLvMax = 7;
+                break;
+            case GameMainObject.Country.CH:
+            case GameMainObject.Country.CHT:
+            case GameMainObject.Country.CHL:
+                m_VIPLvMax = 13;
+                break;
+    }
     }
 
     public void UpdatePage()

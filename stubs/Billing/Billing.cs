@@ -54,6 +54,6 @@ public static class BSGameSdk
 {
     public static void pay(int uid, string userName, string roleName, string serverId, uint totalFee, int gameMoney, string outTradeNo, string subject, string body, string extension)
     {
-        Debug.Log("[bsgame pay] " + outTradeNo + " " + totalFee + ": not paid");
+        Debug.Log("[bsgame pay] " + outTradeNo + " " + totalFee + " uid " + uid + ": not paid");
     }
 }

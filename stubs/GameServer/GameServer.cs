@@ -40,10 +40,13 @@ public class GameServer
     public readonly int MapPort;
     public bool Maintenance;
     public long SystemSwitch = 0xFF;
+    public int Level = 30;                  // new players' level
+    public int FriendCanPushCount;          // friends a player can push
     public string Host = "127.0.0.1";
     /// <summary>Continue codes: code, and the account token it moves.</summary>
     public Dictionary<string, string> ContinueCodes = new Dictionary<string, string>();
     private readonly HashSet<string> m_UsedCodes = new HashSet<string>();
+    private readonly HashSet<string> m_Credited = new HashSet<string>();     // receipt tokens
 
     private readonly Dictionary<string, Account> m_Accounts = new Dictionary<string, Account>();
     private readonly Dictionary<long, string> m_Verify = new Dictionary<long, string>();
@@ -93,7 +96,7 @@ public class GameServer
         return new Player
         {
             login_id = ++m_NextID,
-            Self = new PlayerDBData { pName = name, nLevel = 30, nPoints = 200, nFreePoints = 50, nCharms = 100, uHeroLimit = 50, uItemLimit = 100, uNewHandFlag = 1 },
+            Self = new PlayerDBData { pName = name, nLevel = Level, nPoints = 200, nFreePoints = 50, nCharms = 100, uHeroLimit = 50, uItemLimit = 100, uNewHandFlag = 1 },
             Items = { [101] = 1, [102] = 0, [103] = 2 },
             Heros = { new DB_HERO_DATA { lUniqID = ++m_NextID, uXID = 1, nLevel = 5, uWeapon = 401, uArmor = 402 }, new DB_HERO_DATA { lUniqID = ++m_NextID, uXID = 2, nLevel = 3 } },
             ShopFlag = new DB_SHOP_FLAG { lGetFlag = 2, uBlessingPoint = 12, uItemIDs = new uint[] { 5001, 5002, 5003 }, lCloseTime = DateTime.Now.AddHours(5).Ticks },
@@ -191,6 +194,9 @@ public class GameServer
                     C2A_Login req = Read<C2A_Login>(p);
                     if (!ValidVersion(req.uVersion)) { Send(s, new A2C_Login { uAct = (uint)C2A_Login.TYPE.NEWTYPE }); break; }
                     if (Maintenance) { Send(s, new A2C_Login { uAct = (uint)C2A_Login.TYPE.MAINTAIN }); break; }
+                    // A login that shows what this server handed out at entry enters that player again.
+                    Player known = Verified(req.login_id, req.pVerify);
+                    if (known != null) { EntryWorld(s, m_Accounts.Values.First(a => a.Players.Contains(known)), known); break; }
                     Account acc;
                     if (string.IsNullOrEmpty(req.pAccount) || !m_Accounts.TryGetValue(req.pAccount, out acc))
                         acc = AddAccount(string.IsNullOrEmpty(req.pAccount) ? null : req.pAccount, "Player" + (m_NextID + 1));
@@ -239,8 +245,7 @@ public class GameServer
             case C2M_MapLogin.Protocol_ID:
                 {
                     C2M_MapLogin req = Read<C2M_MapLogin>(p);
-                    string verify;
-                    Player player = m_Verify.TryGetValue(req.login_id, out verify) && verify == req.pVerify ? FindPlayer(req.login_id) : null;
+                    Player player = Verified(req.login_id, req.pVerify);
                     if (player == null) { Send(s, new M2C_MapLogin { is_succeeded = false }); break; }
                     s.Player = player;
                     Send(s, new M2C_MapLogin { is_succeeded = true, pAnnounce = "Welcome back, " + player.Self.pName + ".", SelfData = player.Self, is_daily_first = true, lSystemSwitch = SystemSwitch });
@@ -248,7 +253,7 @@ public class GameServer
                 }
             case C2M_LoadMainWndData.Protocol_ID:
                 if (s.Player == null) break;
-                Send(s, new M2C_LoadMainWndData { SelfData = s.Player.Self, lServerTime = DateTime.Now.Ticks, cItems = Items(s.Player), cHeros = s.Player.Heros.ToArray(), ShopFlag = s.Player.ShopFlag, PvPData = s.Player.PvP, PvEData = s.Player.PvE });
+                Send(s, new M2C_LoadMainWndData { SelfData = s.Player.Self, lServerTime = DateTime.Now.Ticks, cItems = Items(s.Player), cHeros = s.Player.Heros.ToArray(), ShopFlag = s.Player.ShopFlag, PvPData = s.Player.PvP, PvEData = s.Player.PvE, nFriendCanPushCount = FriendCanPushCount });
                 break;
             case C2M_BuyShopItem.Protocol_ID:
                 if (s.Player != null) BuyShopItem(s, Read<C2M_BuyShopItem>(p));
@@ -275,14 +280,14 @@ public class GameServer
                 }
             case C2M_InAppBilling.Protocol_ID:
                 {
-                    // Each receipt names its product; its points are credited once.
+                    // Each receipt names its product and its token; its points are credited once.
                     C2M_InAppBilling req = Read<C2M_InAppBilling>(p);
                     if (s.Player == null) break;
                     foreach (string json in req.pJson)
                     {
                         JsonElement iab;
-                        string sku = JsonDocument.Parse(json).RootElement.GetProperty("productId").GetString();
-                        if (!m_Iab.TryGetValue(sku, out iab)) continue;
+                        JsonElement receipt = JsonDocument.Parse(json).RootElement;
+                        if (!m_Iab.TryGetValue(receipt.GetProperty("productId").GetString(), out iab) || !m_Credited.Add(receipt.GetProperty("purchaseToken").GetString())) continue;
                         s.Player.Self.nPoints += iab.GetProperty("nPoint").GetInt32();
                         s.Player.Self.nBuyPoints += iab.GetProperty("nPoint").GetInt32();
                     }
@@ -324,6 +329,12 @@ public class GameServer
         Send(s, new A2C_EntryWorld { id = acc.id, login_id = player.login_id, pIP = Host, wPort = (ushort)MapPort, pVerify = verify, m_Marquees = new[] { "Welcome to the local server" } });
     }
 
+    Player Verified(long login_id, string pVerify)
+    {
+        string verify;
+        return m_Verify.TryGetValue(login_id, out verify) && verify == pVerify ? FindPlayer(login_id) : null;
+    }
+
     Player FindPlayer(long login_id)
     {
         foreach (Account a in m_Accounts.Values)
@@ -354,6 +365,7 @@ public class GameServer
         switch (req.cCurrency)
         {
             case 1: case 5: case 6:
+                if (req.cCurrency == 5 && (flag.lGetFlag & (1L << (int)req.uIndex)) != 0) break;     // sold out
                 if (count > 0 && price <= self.nPoints + self.nFreePoints)
                 {
                     int fromFree = Math.Min(price, self.nFreePoints);
@@ -408,6 +420,7 @@ public static class Program
 {
     /// <summary>
     /// GameServer [ACCOUNT_PORT [MAP_PORT]] [--maintenance] [--code CODE=TOKEN]... [--merge TOKEN]...
+    ///            [--switch HEX] [--level N] [--friends N]
     /// </summary>
     public static void Main(string[] args)
     {
@@ -415,15 +428,23 @@ public static class Program
         List<string> merges = new List<string>();
         Dictionary<string, string> codes = new Dictionary<string, string>();
         bool maintenance = false;
+        long systemSwitch = 0xFF;
+        int level = 30, friends = 0;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--maintenance") maintenance = true;
             else if (args[i] == "--code") { string[] kv = args[++i].Split('='); codes[kv[0]] = kv[1]; }
             else if (args[i] == "--merge") merges.Add(args[++i]);
+            else if (args[i] == "--switch") systemSwitch = Convert.ToInt64(args[++i], 16);
+            else if (args[i] == "--level") level = int.Parse(args[++i]);
+            else if (args[i] == "--friends") friends = int.Parse(args[++i]);
             else ports.Add(int.Parse(args[i]));
         }
         GameServer server = new GameServer(ports.Count > 0 ? ports[0] : 17001, ports.Count > 1 ? ports[1] : 17002);
         server.Maintenance = maintenance;
+        server.SystemSwitch = systemSwitch;
+        server.Level = level;
+        server.FriendCanPushCount = friends;
         server.ContinueCodes = codes;
         foreach (string token in merges) server.AddAccount(token, "Knight", "Mage");
         server.Start();

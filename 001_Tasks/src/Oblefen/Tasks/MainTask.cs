@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using FY.NetworkTasks;
 using TELRELIN.Network;
@@ -60,6 +61,7 @@ namespace Oblefen.Tasks
                         player.m_DBShopFlag = p.ShopFlag;
                         player.m_MyPvPBattleData = p.PvPData;
                         player.m_MyPvEBattleData = p.PvEData;
+                        player.m_nFriendCanPushCount = p.nFriendCanPushCount;
                         FY.GameData._SHOPDATA_.RefreshTimeShop(player.GetServerTimeTicks());
                         RefreshAllBuyItemWnd();
                         break;
@@ -177,6 +179,20 @@ namespace Oblefen.Tasks
                 PvEShopWnd.m_Self.ObjShow(true);
             if (CharmShopWnd.m_Self != null && CharmShopWnd.m_Self.gameObject.activeSelf)
                 CharmShopWnd.m_Self.m_CharmNumber.text = GData.PlayerParams.m_SelfData.nCharms.ToString();
+            if (RandomShopWnd.m_Self != null && RandomShopWnd.m_Self.gameObject.activeSelf)
+            {
+                // Its slots and blessing are built on a window's first show: a new window shows the new flag.
+                Transform parent = RandomShopWnd.m_Self.transform.parent;
+                Vector3 pos = RandomShopWnd.m_Self.transform.localPosition;
+                RandomShopWnd.Create("RandomShopWnd", "ResGUI/RandomShopWnd/");
+                RandomShopWnd.m_Self.transform.parent = parent;
+                RandomShopWnd.m_Self.transform.localPosition = pos;
+                RandomShopWnd.m_Self.ObjShow(true);
+                // The old window's quantity window is gone, and its back key with it.
+                List<KeyValuePair<BackKeys.BackBtnType, BackKeys.BackBtnType>> stack = MainScreen.self.m_BackKeys.m_Stack;
+                if (stack.Count > 0 && stack[stack.Count - 1].Value == BackKeys.BackBtnType.SELECT_NUM_WND)
+                    stack.RemoveAt(stack.Count - 1);
+            }
         }
     }
 }

@@ -307,6 +307,7 @@ namespace TELRELIN.Network.Protocols.GameClient.GameServer
         public DB_SHOP_FLAG ShopFlag;
         public PVP_BATTLE_DATA PvPData;
         public PVE_DATA PvEData;
+        public int nFriendCanPushCount;     //可推送好友數
     }
 
     public class C2M_BuyShopItem : ProtocolBase
