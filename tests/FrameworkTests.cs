@@ -23,7 +23,7 @@ public class FrameworkTests : IDisposable
     [Fact]
     public void MessagesReachTheirTaskAndStopWhenItIsReleased()
     {
-        GData.ReleaseAllTask();
+        Game.ReleaseAllTasks();
         Probe main = new Probe(TaskType.MainTask);
         GData.AddTask(main);
         Assert.Equal("p", GData.PostMessage(TaskType.MainTask, 7, "p"));

@@ -59,9 +59,17 @@ public static class Game
         Server = null;
     }
 
+    /// <summary>Releases every running task, as a new start of the player would leave none.</summary>
+    public static void ReleaseAllTasks()
+    {
+        foreach (FY.Tasks.Base.TaskType t in Enum.GetValues(typeof(FY.Tasks.Base.TaskType)))
+            while (GData.GetTask(t) != null)
+                GData.ReleaseTask(GData.GetTask(t));
+    }
+
     public static void Start(string country = "TW", string channel = "NONE", string platform = "0", bool keepPrefs = false)
     {
-        GData.ReleaseAllTask();
+        ReleaseAllTasks();
         Engine.Reset();
         NetworkTask.m_C2M_Queue.Clear();
         NetworkTask.m_C2M_BackupList.Clear();

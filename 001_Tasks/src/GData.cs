@@ -41,15 +41,6 @@ public static class GData
         task.OnRelease();
     }
 
-    /// <summary>
-    /// 釋放全部任務 (a new start).
-    /// </summary>
-    public static void ReleaseAllTask()
-    {
-        foreach (Task t in m_Tasks.ToArray())
-            ReleaseTask(t);
-    }
-
     public static Task GetTask(TaskType type)
     {
         return m_Tasks.Find(x => x.m_Type == type);

@@ -24,9 +24,7 @@ namespace FY.Battle
         public int nHP;
         public int nATK;
         public int nDEF;
-        public int nCRIT;
         public int iniType;
-        public int nTeamIndex;
     }
 
     public static class BattleCalc
@@ -54,7 +52,6 @@ namespace FY.Battle
             m_Data.uXID = hero.uXID;
             m_Data.nLevel = hero.nLevel;
             m_Data.iniType = iniType;
-            m_Data.nTeamIndex = teamIndex;
             if (table != null)
             {
                 m_Data.pName = table.pName;
@@ -74,7 +71,6 @@ namespace FY.Battle
             m_Data.nHP += (int)(hero.uWReinHP + hero.uAReinHP) + techBonus.nHP;
             m_Data.nATK += (int)(hero.uWReinATK + hero.uAReinATK) + techBonus.nATK;
             m_Data.nDEF += (int)(hero.uWReinDEF + hero.uAReinDEF) + techBonus.nDEF;
-            m_Data.nCRIT = (int)(hero.uWReinCRIT + hero.uAReinCRIT);
         }
 
         public CHeroData GetCHeroData
