@@ -42,6 +42,20 @@ public class CharmAndRandomShopTests : IDisposable
         Host.Frames(15);
         Assert.Equal("Bran", Game.Text("CharmShopWnd/m_CharaName"));
         Assert.Equal("420", Game.Text("CharmShopWnd/m_CharaStatusHP"));
+        CharmShopWnd.m_Self.UpdateList();
+        Assert.Equal(3, Host.Find("CharmShopWnd/m_CharmObjGrid").transform.childCount);
+        Assert.Equal("Aria", Game.Text("CharmShopWnd/m_CharaName"));
+    }
+
+    [Fact]
+    public void TheCharmShopOpensWithNoHeroOnSale()
+    {
+        Game.LoggedIn();
+        GData.PlayerParams.SetServerTime(new DateTime(2100, 1, 1).Ticks);
+        Game.Run("click m_ShopStreetBtn");
+        Game.Run("click ShopStreetWnd/CharmShopBtn");
+        Host.Frames(1);
+        Assert.Equal(GData.PlayerParams.m_SelfData.nCharms.ToString(), Game.Text("CharmShopWnd/m_CharmNumber"));
     }
 
     [Fact]

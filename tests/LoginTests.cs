@@ -31,6 +31,20 @@ public class LoginTests : IDisposable
     }
 
     [Fact]
+    public void WithNoAgreementLoadedTheLoginGoesOnAndJPStillAsksForConsent()
+    {
+        Game.StartServer();
+        Game.Start();
+        WWWResLoader.m_Agreement = null;
+        Game.Login();
+        Game.Start("JP");
+        WWWResLoader.m_Agreement = null;
+        Game.Until(() => Game.Shown("TitleWnd/m_LoginBtn"), "title");
+        Game.Run("click TitleWnd/m_LoginBtn");
+        Game.Until(() => Game.Shown("AgreementWnd"), "the agreement window");
+    }
+
+    [Fact]
     public void WithNoServerTheLoginEndsBackOnTheTitlePage()
     {
         Game.StopServer();

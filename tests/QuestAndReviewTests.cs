@@ -28,6 +28,9 @@ public class QuestAndReviewTests : IDisposable
         Assert.Equal(texts, string.Join(",", MenuTexts()));
 
         int last = texts.Split(',').Length - 1;
+        NewHandWnd.m_Self = new GameObject("NewHandWnd").AddComponent<NewHandWnd>();
+        NewHandWnd.m_Self.m_Group = new[] { new NewHandWnd.Step { uGroup = 40 } };
+        Host.Find("QuestWndList/m_DragPanelGrid/MenuBtn01#" + last).GetComponent<MenuBtn01>().m_CounterLabel.text = "1";
         Game.Run("click QuestWndList/m_DragPanelGrid/MenuBtn01#" + last);
         Host.Frames(10);
         Assert.Equal("Returning players", Game.Text("MainScreen/m_Title"));

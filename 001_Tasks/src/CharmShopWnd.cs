@@ -141,7 +141,7 @@ public class CharmShopWnd : GeneralWnd<CharmShopWnd>
 
     /// <summary>
     /// Rebuilds the hero cards and starts on the first one. An empty hero list leaves
-    /// m_CharmCharaObjList empty and the index-0 access below throws.
+    /// m_CharmCharaObjList empty and no card is shown.
     /// </summary>
     public void UpdateList()
     {
@@ -162,6 +162,7 @@ public class CharmShopWnd : GeneralWnd<CharmShopWnd>
             nZCord += m_nMovePos;
         }
         m_nindex = 0;
+        if( m_nindexLimit == 0 ) return;
         m_CharmCharaObjList[m_nindex].SetData( m_ShopDatas[m_nindex] );
         SetData( m_ShopDatas[m_nindex] );
     }
@@ -196,13 +197,13 @@ public class CharmShopWnd : GeneralWnd<CharmShopWnd>
     }
 
     /// <summary>
-    /// Empties the card bookkeeping lists; this destroys the item rows, while ClearItemList
-    /// destroys the hero cards.
+    /// Destroys the hero cards and empties the card bookkeeping lists; ClearItemList does the same
+    /// for the item rows.
     /// </summary>
     private void ClearList()
     {
-        foreach( ShopObj obj in m_ShopObjList.Values ) {
-            DestroyImmediate( obj.gameObject );
+        foreach( CharmChara chara in m_CharmCharaObjList ) {
+            DestroyImmediate( chara.gameObject );
         }
         m_CharmCharaObjList.Clear();
         m_CharaPanelList.Clear();
@@ -210,10 +211,8 @@ public class CharmShopWnd : GeneralWnd<CharmShopWnd>
     }
     private void ClearItemList()
     {
-        // Destroys the hero cards; only the item dictionary is cleared here, while the card lists
-        // are cleared in ClearList.
-        foreach( CharmChara chara in m_CharmCharaObjList ) {
-            DestroyImmediate( chara.gameObject );
+        foreach( ShopObj obj in m_ShopObjList.Values ) {
+            DestroyImmediate( obj.gameObject );
         }
         m_ShopObjList.Clear();
     }
@@ -265,7 +264,7 @@ public class CharmShopWnd : GeneralWnd<CharmShopWnd>
     {
         // m_bIsMoving is cleared only at the end of the coroutine, so input during a slide is
         // dropped.
-        if( !m_bIsMoving ) {
+        if( !m_bIsMoving && m_nindexLimit > 0 ) {
             m_nindex++;
             m_nextindex = m_nindex-1;
             if( m_nindex >= m_nindexLimit ) {
@@ -285,7 +284,7 @@ public class CharmShopWnd : GeneralWnd<CharmShopWnd>
     /// </summary>
     private void FrontPage( object obj )
     {
-        if( !m_bIsMoving ) {
+        if( !m_bIsMoving && m_nindexLimit > 0 ) {
             m_nindex--;
             m_nextindex = m_nindex + 1;
             if( m_nindex < 0 ) {
@@ -330,6 +329,7 @@ public class CharmShopWnd : GeneralWnd<CharmShopWnd>
 
     private void IsBuyCharmShopChara( GameObject Obj )
     {
+        if( m_nindexLimit == 0 ) return;
         // Not enough charms shows note 3601 instead of the confirmation.
         if( m_ShopDatas[m_nindex].uPrice > GData.PlayerParams.m_SelfData.nCharms ) {
             MainScreen.SendNote( 3601 );

@@ -159,7 +159,7 @@ public class QuestWndList : MonoBehaviour
 		{
 			if (bDestroy)
 			{
-				UnityEngine.Object.DestroyImmediate(m_QuestWnd.gameObject);
+				UnityEngine.Object.DestroyImmediate(m_EventBookWnd.gameObject);
 			}
 			else
 			{
@@ -217,7 +217,7 @@ public class QuestWndList : MonoBehaviour
 
 	public void OpenBackEventList(GameObject go)
 	{
-		if ((UnityEngine.Object)NewHandWnd.m_Self != (UnityEngine.Object)null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[5].m_CounterLabel.text == string.Empty)
+		if ((UnityEngine.Object)NewHandWnd.m_Self != (UnityEngine.Object)null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[m_DragMenuBtns.Count - 1].m_CounterLabel.text == string.Empty)
 		{
 			return;
 		}

@@ -68,6 +68,10 @@ public class SelectNumWnd : MonoBehaviour
         {
             m_SelectNumberObj.SetActive(false);
         }
+        else
+        {
+            m_SelectNumberObj.SetActive(true);
+        }
 
         // 战魂装备的额外判断
         if (m_ShopData.Effect == FY.GameData._SHOPDATA_.EffectType.SOUL &&

@@ -120,7 +120,7 @@ public class VIPHelpWnd : GeneralWnd<VIPHelpWnd> {
 
     public void Init()
     {
-        m_VIPPage = GData.PlayerParams.GetVIPLevel();
+        m_VIPPage = System.Math.Max( 1, GData.PlayerParams.GetVIPLevel() );
         // TW has 7 levels but pages only 1 to 6 under the VIP switch; CH regions page 1 to 13.
         switch ( GData.GetCountry() )
         {

@@ -347,9 +347,9 @@ namespace Oblefen.Tasks
                                     m_lateUpdateHandler = D_C2A_ConnectedIDLE;
                                     break;
                                 }
-                                // A Chinese country with an unlisted channel sends nothing and
-                                // installs no handler, so the flow stops here.
+                                // A Chinese country with an unlisted channel logs in at once.
                                 default:
+                                    C2A_Login();
                                     break;
                             }
                             // Leaves the switch so that C2A_Login is not sent before the BS login
@@ -1153,7 +1153,7 @@ namespace Oblefen.Tasks
             // Hashes the downloaded agreement text and compares it with the hash saved under
             // "ESTSAgreement"; a changed text gives a new hash, so the agreement window is shown
             // again. Nothing in this method writes that key.
-            string agreement_hash = FY.Utility.GetMD5Hash(WWWResLoader.m_Agreement.text);
+            string agreement_hash = FY.Utility.GetMD5Hash(WWWResLoader.m_Agreement == null ? string.Empty : WWWResLoader.m_Agreement.text);
             switch (GData.GetCountry())
             {
                 case GameMainObject.Country.JP:
@@ -1166,7 +1166,7 @@ namespace Oblefen.Tasks
                     }
                     else
                     {
-                        ShowAgreement(WWWResLoader.m_Agreement.text, cServerID, pAccount);
+                        ShowAgreement(WWWResLoader.m_Agreement == null ? string.Empty : WWWResLoader.m_Agreement.text, cServerID, pAccount);
                     }
                     break;
                 default:
