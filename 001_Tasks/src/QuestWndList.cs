@@ -66,21 +66,21 @@ public class QuestWndList : MonoBehaviour
 			}
 			// Must match nStringIDs entry for entry; with five buttons, index 4 is the
 			// returning-player list rather than the event book.
-			UIEventListener.VoidDelegate[] array = ((GData.GetCountry() != GameMainObject.Country.JP && GData.GetCountry() != GameMainObject.Country.JPT) ? new UIEventListener.VoidDelegate[6]
+			UIEventListener.VoidDelegate[] handlers = ((GData.GetCountry() != GameMainObject.Country.JP && GData.GetCountry() != GameMainObject.Country.JPT) ? new UIEventListener.VoidDelegate[6]
 			{
-				new UIEventListener.VoidDelegate(OpenDailyQuestAndActivityList),
-				new UIEventListener.VoidDelegate(OpenMainQuestList),
-				new UIEventListener.VoidDelegate(OpenSubQuestList),
-				new UIEventListener.VoidDelegate(OpenAchievementWnd),
-				new UIEventListener.VoidDelegate(OpenEventBookWnd),
-				new UIEventListener.VoidDelegate(OpenBackEventList)
+				OpenDailyQuestAndActivityList,
+				OpenMainQuestList,
+				OpenSubQuestList,
+				OpenAchievementWnd,
+				OpenEventBookWnd,
+				OpenBackEventList
 			} : new UIEventListener.VoidDelegate[5]
 			{
-				new UIEventListener.VoidDelegate(OpenDailyQuestAndActivityList),
-				new UIEventListener.VoidDelegate(OpenMainQuestList),
-				new UIEventListener.VoidDelegate(OpenSubQuestList),
-				new UIEventListener.VoidDelegate(OpenAchievementWnd),
-				new UIEventListener.VoidDelegate(OpenBackEventList)
+				OpenDailyQuestAndActivityList,
+				OpenMainQuestList,
+				OpenSubQuestList,
+				OpenAchievementWnd,
+				OpenBackEventList
 			});
 
 			// Buttons are built only on the first call; later calls just refresh their counters in
@@ -92,7 +92,7 @@ public class QuestWndList : MonoBehaviour
 				component.transform.parent = m_DragPanelGrid.transform;
 				component.transform.localPosition = Vector3.zero;
 				component.GetComponentInChildren<MenuBtn01>().m_Text.text = _GAMEDATA_<uint, _STRINGDATA_>.GetData(nStringIDs[i]).pString;
-				UIEventListener.Get(component.gameObject).onClick += array[i];
+				UIEventListener.Get(component.gameObject).onClick += handlers[i];
 				m_DragMenuBtns.Add(component);
 				// Counter style follows button position. Case 5 only occurs when all six buttons
 				// exist, so with five buttons the last one shows no counter.
@@ -121,13 +121,13 @@ public class QuestWndList : MonoBehaviour
 		}
 		else
 		{
-			foreach (MenuBtn01 m_DragMenuBtn in m_DragMenuBtns)
+			foreach (MenuBtn01 menuBtn in m_DragMenuBtns)
 			{
 				// Unity's overloaded equality also treats destroyed buttons as null, so they are
 				// skipped.
-				if (!((UnityEngine.Object)m_DragMenuBtn == (UnityEngine.Object)null))
+				if (menuBtn != null)
 				{
-					m_DragMenuBtn.OpenCounterObj();
+					menuBtn.OpenCounterObj();
 				}
 			}
 		}
@@ -144,7 +144,7 @@ public class QuestWndList : MonoBehaviour
 	/// </summary>
 	private void CloseWnd(bool bDestroy)
 	{
-		if ((UnityEngine.Object)m_QuestWnd != (UnityEngine.Object)null)
+		if (m_QuestWnd != null)
 		{
 			if (bDestroy)
 			{
@@ -155,7 +155,7 @@ public class QuestWndList : MonoBehaviour
 				m_QuestWnd.gameObject.SetActive(false);
 			}
 		}
-		if ((UnityEngine.Object)m_EventBookWnd != (UnityEngine.Object)null)
+		if (m_EventBookWnd != null)
 		{
 			if (bDestroy)
 			{
@@ -172,7 +172,7 @@ public class QuestWndList : MonoBehaviour
 	{
 		// While the guide window runs group 40, a click is ignored if this button's counter label
 		// is empty. The index is the button's position in m_DragMenuBtns.
-		if ((UnityEngine.Object)NewHandWnd.m_Self != (UnityEngine.Object)null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[0].m_CounterLabel.text == string.Empty)
+		if (NewHandWnd.m_Self != null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[0].m_CounterLabel.text == string.Empty)
 		{
 			return;
 		}
@@ -181,7 +181,7 @@ public class QuestWndList : MonoBehaviour
 
 	public void OpenMainQuestList(GameObject go)
 	{
-		if ((UnityEngine.Object)NewHandWnd.m_Self != (UnityEngine.Object)null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[1].m_CounterLabel.text == string.Empty)
+		if (NewHandWnd.m_Self != null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[1].m_CounterLabel.text == string.Empty)
 		{
 			return;
 		}
@@ -190,7 +190,7 @@ public class QuestWndList : MonoBehaviour
 
 	public void OpenSubQuestList(GameObject go)
 	{
-		if ((UnityEngine.Object)NewHandWnd.m_Self != (UnityEngine.Object)null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[2].m_CounterLabel.text == string.Empty)
+		if (NewHandWnd.m_Self != null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[2].m_CounterLabel.text == string.Empty)
 		{
 			return;
 		}
@@ -199,7 +199,7 @@ public class QuestWndList : MonoBehaviour
 
 	public void OpenAchievementWnd(GameObject go)
 	{
-		if ((UnityEngine.Object)NewHandWnd.m_Self != (UnityEngine.Object)null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[3].m_CounterLabel.text == string.Empty)
+		if (NewHandWnd.m_Self != null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[3].m_CounterLabel.text == string.Empty)
 		{
 			return;
 		}
@@ -208,7 +208,7 @@ public class QuestWndList : MonoBehaviour
 
 	public void OpenEventBookWnd(GameObject go)
 	{
-		if ((UnityEngine.Object)NewHandWnd.m_Self != (UnityEngine.Object)null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[4].m_CounterLabel.text == string.Empty)
+		if (NewHandWnd.m_Self != null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[4].m_CounterLabel.text == string.Empty)
 		{
 			return;
 		}
@@ -217,7 +217,7 @@ public class QuestWndList : MonoBehaviour
 
 	public void OpenBackEventList(GameObject go)
 	{
-		if ((UnityEngine.Object)NewHandWnd.m_Self != (UnityEngine.Object)null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[m_DragMenuBtns.Count - 1].m_CounterLabel.text == string.Empty)
+		if (NewHandWnd.m_Self != null && NewHandWnd.m_Self.m_Group[NewHandWnd.m_Self.m_uPlayIndex].uGroup == 40 && m_DragMenuBtns[m_DragMenuBtns.Count - 1].m_CounterLabel.text == string.Empty)
 		{
 			return;
 		}
@@ -231,36 +231,36 @@ public class QuestWndList : MonoBehaviour
 	/// </summary>
 	public void OpenCWnd(SubsetType Type)
 	{
-		object[] array = new object[1];
+		object[] callObjs = new object[1];
 		switch (Type)
 		{
 		case SubsetType.QUEST_DAY_AND_ACTIVITY:
-			array[0] = SubsetType.QUEST_DAY_AND_ACTIVITY;
+			callObjs[0] = SubsetType.QUEST_DAY_AND_ACTIVITY;
 			MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.QUEST_LIST_WND, BackKeys.BackBtnType.QUEST_WND);
 			MainScreen.self.ChangeTitleAndBg(5111u, "mainscreen_title_purple", "mainscreen_bg", "ui01");
 			break;
 		case SubsetType.QUEST_MAIN:
-			array[0] = SubsetType.QUEST_MAIN;
+			callObjs[0] = SubsetType.QUEST_MAIN;
 			MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.QUEST_LIST_WND, BackKeys.BackBtnType.QUEST_WND);
 			MainScreen.self.ChangeTitleAndBg(5112u, "mainscreen_title_purple", "mainscreen_bg", "ui01");
 			break;
 		case SubsetType.QUEST_SUB:
-			array[0] = SubsetType.QUEST_SUB;
+			callObjs[0] = SubsetType.QUEST_SUB;
 			MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.QUEST_LIST_WND, BackKeys.BackBtnType.QUEST_WND);
 			MainScreen.self.ChangeTitleAndBg(5113u, "mainscreen_title_purple", "mainscreen_bg", "ui01");
 			break;
 		case SubsetType.ACHIEVEMENT:
-			array[0] = SubsetType.ACHIEVEMENT;
+			callObjs[0] = SubsetType.ACHIEVEMENT;
 			MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.QUEST_LIST_WND, BackKeys.BackBtnType.QUEST_WND);
 			MainScreen.self.ChangeTitleAndBg(5114u, "mainscreen_title_purple", "mainscreen_bg", "ui01");
 			break;
 		case SubsetType.EVENTBOOK:
-			array[0] = SubsetType.EVENTBOOK;
+			callObjs[0] = SubsetType.EVENTBOOK;
 			MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.QUEST_LIST_WND, BackKeys.BackBtnType.EVENTBOOKWND);
 			MainScreen.self.ChangeTitleAndBg(5115u, "mainscreen_title_purple", "mainscreen_bg", "ui01");
 			break;
 		case SubsetType.BKEVENT:
-			array[0] = SubsetType.BKEVENT;
+			callObjs[0] = SubsetType.BKEVENT;
 			MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.QUEST_LIST_WND, BackKeys.BackBtnType.QUEST_WND);
 			MainScreen.self.ChangeTitleAndBg(5118u, "mainscreen_title_purple", "mainscreen_bg", "ui01");
 			break;
@@ -269,10 +269,7 @@ public class QuestWndList : MonoBehaviour
 		}
 		// Every button gets the same offset of -700 on x, which moves the whole column off to the
 		// left. ObjShow uses +700 to bring it back.
-		MainScreen.self.ShowMenu(base.gameObject, m_DragMenuBtns.ConvertAll<Transform>((Converter<MenuBtn01, Transform>)((MenuBtn01 p) =>
-		{
-			return p.transform;
-		})).ToArray(), Enumerable.ToArray<Vector3>(Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), m_DragMenuBtns.Count)), false, false, OpenWndCallBack, array);
+		MainScreen.self.ShowMenu(base.gameObject, m_DragMenuBtns.ConvertAll(p => p.transform).ToArray(), Enumerable.Repeat(new Vector3(-700f, 0f, 0f), m_DragMenuBtns.Count).ToArray(), false, false, OpenWndCallBack, callObjs);
 	}
 
 	/// <summary>
@@ -296,42 +293,42 @@ public class QuestWndList : MonoBehaviour
 		switch (type)
 		{
 		case SubsetType.QUEST_DAY_AND_ACTIVITY:
-			if ((UnityEngine.Object)m_EventBookWnd != (UnityEngine.Object)null)
+			if (m_EventBookWnd != null)
 			{
 				CloseWnd(false);
 			}
 			CreateQuestWnd(QuestWnd.WndType.QUEST_DAY_ACTIVITY);
 			break;
 		case SubsetType.QUEST_MAIN:
-			if ((UnityEngine.Object)m_EventBookWnd != (UnityEngine.Object)null)
+			if (m_EventBookWnd != null)
 			{
 				CloseWnd(false);
 			}
 			CreateQuestWnd(QuestWnd.WndType.MAIN);
 			break;
 		case SubsetType.QUEST_SUB:
-			if ((UnityEngine.Object)m_EventBookWnd != (UnityEngine.Object)null)
+			if (m_EventBookWnd != null)
 			{
 				CloseWnd(false);
 			}
 			CreateQuestWnd(QuestWnd.WndType.SUB);
 			break;
 		case SubsetType.ACHIEVEMENT:
-			if ((UnityEngine.Object)m_EventBookWnd != (UnityEngine.Object)null)
+			if (m_EventBookWnd != null)
 			{
 				CloseWnd(false);
 			}
 			CreateQuestWnd(QuestWnd.WndType.ACHIEVEMENT);
 			break;
 		case SubsetType.EVENTBOOK:
-			if ((UnityEngine.Object)m_QuestWnd != (UnityEngine.Object)null)
+			if (m_QuestWnd != null)
 			{
 				CloseWnd(false);
 			}
 			CreateEventBookWnd();
 			break;
 		case SubsetType.BKEVENT:
-			if ((UnityEngine.Object)m_EventBookWnd != (UnityEngine.Object)null)
+			if (m_EventBookWnd != null)
 			{
 				CloseWnd(false);
 			}
@@ -346,7 +343,7 @@ public class QuestWndList : MonoBehaviour
 	/// </summary>
 	public void CreateQuestWnd(QuestWnd.WndType Type)
 	{
-		if ((UnityEngine.Object)m_QuestWnd == (UnityEngine.Object)null)
+		if (m_QuestWnd == null)
 		{
 			m_QuestWnd = GData.dataLoadManager.LoadObject("QuestWnd", "ResGUI/QuestWnd/").GetComponent<QuestWnd>();
 			m_QuestWnd.transform.parent = base.transform;
@@ -362,7 +359,7 @@ public class QuestWndList : MonoBehaviour
 	/// </summary>
 	public void CreateEventBookWnd()
 	{
-		if ((UnityEngine.Object)m_EventBookWnd == (UnityEngine.Object)null)
+		if (m_EventBookWnd == null)
 		{
 			m_EventBookWnd = GData.dataLoadManager.LoadObject("EventBookWnd", "ResGUI/EventBookWnd/").GetComponent<EventBookWnd>();
 			m_EventBookWnd.transform.parent = base.transform;
@@ -392,10 +389,7 @@ public class QuestWndList : MonoBehaviour
 			MainScreen.self.ChangeTitleAndBg(5101u, "mainscreen_title_purple", "mainscreen_bg", "ui01");
 			GData.soundManager.PlayBgm("05_lvup_take01", "ResDATA/BGM", false);
 			Init();
-			MainScreen.self.ShowMenu(base.gameObject, m_DragMenuBtns.ConvertAll<Transform>((Converter<MenuBtn01, Transform>)((MenuBtn01 p) =>
-			{
-				return p.transform;
-			})).ToArray(), Enumerable.ToArray<Vector3>(Enumerable.Repeat<Vector3>(new Vector3(700f, 0f, 0f), m_DragMenuBtns.Count)), true, false, null, null);
+			MainScreen.self.ShowMenu(base.gameObject, m_DragMenuBtns.ConvertAll(p => p.transform).ToArray(), Enumerable.Repeat(new Vector3(700f, 0f, 0f), m_DragMenuBtns.Count).ToArray(), true, false, null, null);
 		}
 		else if (base.gameObject.activeSelf)
 		{
@@ -428,7 +422,7 @@ public class RandomShopObj : MonoBehaviour
 	private void Start()
 	{
 		// Assigning with = replaces any handler already on the button rather than adding another.
-		UIEventListener.Get(m_BuyBtn).onClick = new UIEventListener.VoidDelegate(IsBuyShopItem);
+		UIEventListener.Get(m_BuyBtn).onClick = IsBuyShopItem;
 	}
 
 	/// <summary>
@@ -607,7 +601,7 @@ public class RandomShopWnd : GeneralWnd<RandomShopWnd>
 
 	private void Start()
 	{
-		UIEventListener.Get(m_GetGiftBtn).onClick = new UIEventListener.VoidDelegate(GetBlessingGift);
+		UIEventListener.Get(m_GetGiftBtn).onClick = GetBlessingGift;
 	}
 
 	private void Update()
@@ -628,8 +622,8 @@ public class RandomShopWnd : GeneralWnd<RandomShopWnd>
 		if (!m_bInit)
 		{
 			_SHOPDATA_ data = _GAMEDATA_<uint, _SHOPDATA_>.GetData(9100u);
-			_ITEMDATA_ data2 = _GAMEDATA_<uint, _ITEMDATA_>.GetData((uint)data.nEffectAdd);
-			m_BlessingItemPic.LoadAndSetIconEx(data2.pIcon, "item_icon", "ResDATA/ICON/", true, false);
+			_ITEMDATA_ itemData = _GAMEDATA_<uint, _ITEMDATA_>.GetData((uint)data.nEffectAdd);
+			m_BlessingItemPic.LoadAndSetIconEx(itemData.pIcon, "item_icon", "ResDATA/ICON/", true, false);
 			CreateShopObj();
 			// Below 30, the count is drawn in red with NGUI colour markup.
 			if (m_DbShopFlag.uBlessingPoint >= 30)
@@ -641,8 +635,8 @@ public class RandomShopWnd : GeneralWnd<RandomShopWnd>
 				m_BlessingPoint.text = "[FF0000]" + m_DbShopFlag.uBlessingPoint.ToString() + "[-]/" + 30u;
 			}
 			// The fill is points divided by 30: 12 points gives 40, then 0.4.
-			float num = (float)m_DbShopFlag.uBlessingPoint * 100f / 30f;
-			m_BlessingPointBar.fillAmount = num / 100f;
+			float fPercent = m_DbShopFlag.uBlessingPoint * 100f / 30f;
+			m_BlessingPointBar.fillAmount = fPercent / 100f;
 			m_bInit = true;
 		}
 	}
@@ -723,8 +717,8 @@ public class RandomShopWnd : GeneralWnd<RandomShopWnd>
 			return;
 		}
 		_SHOPDATA_ data = _GAMEDATA_<uint, _SHOPDATA_>.GetData(9100u);
-		_ITEMDATA_ data2 = _GAMEDATA_<uint, _ITEMDATA_>.GetData((uint)data.nEffectAdd);
-		AlertYesNo.Create(GData.m_MainPanel.transform, new Vector3(0f, 0f, -1500f), string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(3707u).pString, 30u, data2.pName), BuyShopItem, null, _GAMEDATA_<uint, _STRINGDATA_>.GetData(46u).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(47u).pString, true, false, false);
+		_ITEMDATA_ itemData = _GAMEDATA_<uint, _ITEMDATA_>.GetData((uint)data.nEffectAdd);
+		AlertYesNo.Create(GData.m_MainPanel.transform, new Vector3(0f, 0f, -1500f), string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(3707u).pString, 30u, itemData.pName), BuyShopItem, null, _GAMEDATA_<uint, _STRINGDATA_>.GetData(46u).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(47u).pString, true, false, false);
 	}
 
 	/// <summary>
