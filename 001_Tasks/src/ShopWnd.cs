@@ -78,16 +78,15 @@ public class ShopWnd : MonoBehaviour
 			};
 			UIEventListener.VoidDelegate[] handlers = new UIEventListener.VoidDelegate[]
 			{
-				new UIEventListener.VoidDelegate(this.GetShopStreetWnd),
-				new UIEventListener.VoidDelegate(this.OpenBuyPointWnd),
-				new UIEventListener.VoidDelegate(this.OpenCWnd04),
-				new UIEventListener.VoidDelegate(this.BuyHeroLimit),
-				new UIEventListener.VoidDelegate(this.BuyItemLimit)
+				this.GetShopStreetWnd,
+				this.OpenBuyPointWnd,
+				this.OpenRecoverApWnd,
+				this.BuyHeroLimit,
+				this.BuyItemLimit
 			};
 			for (int i = 0; i < textIds.Length; i++)
 			{
-				GameObject gameObject = GData.dataLoadManager.LoadObject("MenuBtn01", "ResGUI/CommonWnd/");
-				UIImageButton component = gameObject.GetComponent<UIImageButton>();
+				UIImageButton component = GData.dataLoadManager.LoadObject("MenuBtn01", "ResGUI/CommonWnd/").GetComponent<UIImageButton>();
 				component.gameObject.SetActive(true);
 				component.transform.parent = this.m_DragPanelGrid.transform;
 				// Each button starts at the origin, and the grid positions it in Reposition below.
@@ -112,7 +111,7 @@ public class ShopWnd : MonoBehaviour
 		// The menu buttons slide out by -700 on x. This window's DrawCardWnd(object[]) overload
 		// then runs as the callback and destroys this shop window.
 		MainScreen.self.ShowMenu(base.gameObject, (from p in this.m_DragMenuBtns
-		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, new MainScreen.CallBack(this.OpenDrawCardWnd), null);
+		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, this.OpenDrawCardWnd, null);
 	}
 
 	public void OpenBuyPointWnd(GameObject go)
@@ -123,7 +122,7 @@ public class ShopWnd : MonoBehaviour
 		{
 			MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.SHOP_WND, BackKeys.BackBtnType.BUY_POINT_WND);
 			MainScreen.self.ShowMenu(base.gameObject, (from p in this.m_DragMenuBtns
-			select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, new MainScreen.CallBack(this.CreateAndOpenBuyPointWnd), null);
+			select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, this.CreateAndOpenBuyPointWnd, null);
 		}
 		else
 		{
@@ -135,10 +134,10 @@ public class ShopWnd : MonoBehaviour
 	{
 		MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.SHOP_WND, BackKeys.BackBtnType.BUY_SHOP_WND);
 		MainScreen.self.ShowMenu(base.gameObject, (from p in this.m_DragMenuBtns
-		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, new MainScreen.CallBack(this.CreateBuyShopWnd), null);
+		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, this.CreateBuyShopWnd, null);
 	}
 
-	public void OpenCWnd04(GameObject go)
+	public void OpenRecoverApWnd(GameObject go)
 	{
 		// The recover window is created once and reused. Later clicks only slide the menu out and
 		// replay its tween in the callback.
@@ -150,7 +149,7 @@ public class ShopWnd : MonoBehaviour
 		}
 		MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.SHOP_WND, BackKeys.BackBtnType.RECOVER_AP_WND);
 		MainScreen.self.ShowMenu(base.gameObject, (from p in this.m_DragMenuBtns
-		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, new MainScreen.CallBack(this.OpenRecoverApWnd), null);
+		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, this.OpenRecoverApWnd, null);
 	}
 
 	public void BuyHeroLimit(GameObject go)
@@ -159,7 +158,7 @@ public class ShopWnd : MonoBehaviour
 		// The dialog shows the price with a suffix string and the item name, the current hero
 		// limit, and the purchases made against the table's nNumLimit. Choosing yes calls the
 		// parameterless BuyHeroLimit overload.
-		AlertYesNo.Create(GData.m_MainPanel.transform, new Vector3(0f, 0f, -1500f), string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(4923u).pString, data.uPrice + _GAMEDATA_<uint, _STRINGDATA_>.GetData(102u).pString, data.pName) + "\n" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(1229u).pString + GData.PlayerParams.GetHeroLimit() + "\n" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(1230u).pString + GData.PlayerParams.GetShopItemAddHeroLimit() + "/" + data.nNumLimit, new AlertYesNo.OnCallBack(this.BuyHeroLimit), null, _GAMEDATA_<uint, _STRINGDATA_>.GetData(46u).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(47u).pString, true, false, false);
+		AlertYesNo.Create(GData.m_MainPanel.transform, new Vector3(0f, 0f, -1500f), string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(4923u).pString, data.uPrice + _GAMEDATA_<uint, _STRINGDATA_>.GetData(102u).pString, data.pName) + "\n" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(1229u).pString + GData.PlayerParams.GetHeroLimit() + "\n" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(1230u).pString + GData.PlayerParams.GetShopItemAddHeroLimit() + "/" + data.nNumLimit, this.BuyHeroLimit, null, _GAMEDATA_<uint, _STRINGDATA_>.GetData(46u).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(47u).pString, true, false, false);
 	}
 
 	public void BuyItemLimit(GameObject go)
@@ -167,21 +166,21 @@ public class ShopWnd : MonoBehaviour
 		_SHOPDATA_ data = _GAMEDATA_<uint, _SHOPDATA_>.GetData(211u);
 		// This is the same dialog as the hero version, but it uses shop entry 211 and the item
 		// limits. Choosing yes calls the parameterless BuyItemLimit overload.
-		AlertYesNo.Create(GData.m_MainPanel.transform, new Vector3(0f, 0f, -1500f), string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(4923u).pString, data.uPrice + _GAMEDATA_<uint, _STRINGDATA_>.GetData(102u).pString, data.pName) + "\n" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(1229u).pString + GData.PlayerParams.GetItemLimit() + "\n" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(1230u).pString + GData.PlayerParams.GetShopItemAddItemLimit() + "/" + data.nNumLimit, new AlertYesNo.OnCallBack(this.BuyItemLimit), null, _GAMEDATA_<uint, _STRINGDATA_>.GetData(46u).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(47u).pString, true, false, false);
+		AlertYesNo.Create(GData.m_MainPanel.transform, new Vector3(0f, 0f, -1500f), string.Format(_GAMEDATA_<uint, _STRINGDATA_>.GetData(4923u).pString, data.uPrice + _GAMEDATA_<uint, _STRINGDATA_>.GetData(102u).pString, data.pName) + "\n" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(1229u).pString + GData.PlayerParams.GetItemLimit() + "\n" + _GAMEDATA_<uint, _STRINGDATA_>.GetData(1230u).pString + GData.PlayerParams.GetShopItemAddItemLimit() + "/" + data.nNumLimit, this.BuyItemLimit, null, _GAMEDATA_<uint, _STRINGDATA_>.GetData(46u).pString, _GAMEDATA_<uint, _STRINGDATA_>.GetData(47u).pString, true, false, false);
 	}
 
 	public void OpenCharmShopWnd(GameObject go)
 	{
 		MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.SHOP_WND, BackKeys.BackBtnType.CHARM_SHOP_WND);
 		MainScreen.self.ShowMenu(base.gameObject, (from p in this.m_DragMenuBtns
-		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, new MainScreen.CallBack(this.CreateCharmShopWnd), null);
+		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, this.CreateCharmShopWnd, null);
 	}
 
 	public void GetShopStreetWnd(GameObject go)
 	{
 		MainScreen.self.m_BackKeys.AddWnd(BackKeys.BackBtnType.SHOP_WND, BackKeys.BackBtnType.SHOP_STREET_WND);
 		MainScreen.self.ShowMenu(base.gameObject, (from p in this.m_DragMenuBtns
-		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, new MainScreen.CallBack(this.CreateShopStreetWnd), null);
+		select p.transform).ToArray<Transform>(), Enumerable.Repeat<Vector3>(new Vector3(-700f, 0f, 0f), this.m_DragMenuBtns.Count).ToArray<Vector3>(), false, false, this.CreateShopStreetWnd, null);
 	}
 
 	public void OpenShopStreetWnd(GameObject go)
