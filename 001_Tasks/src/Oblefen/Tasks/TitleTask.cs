@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using TELRELIN.Network;
+using TELRELIN.Network.Protocols;
 using TELRELIN.Network.Protocols.GameClient.GameServer;
 using NetworkTasks = FY.NetworkTasks;
 
@@ -488,10 +489,10 @@ namespace Oblefen.Tasks
                 // 1000020. Any other platform leaves the protocol's default value.
                 case 0:
                 case 1:
-                    protocol.uVersion = 22;
+                    protocol.uVersion = ALL_DEFINE.VERSION_CODE_ANDROID;
                     break;
                 case 2:
-                    protocol.uVersion = 1000020;
+                    protocol.uVersion = ALL_DEFINE.VERSION_CODE_IOS;
                     break;
             }
 
@@ -504,40 +505,40 @@ namespace Oblefen.Tasks
                         // Chinese channels add a fixed offset to the base version. Example:
                         // BILIBILI on platform 2 sends 1000020 + 1001 = 1001021. The offsets must
                         // stay unique per channel so each build is told apart.
-                        protocol.uVersion = (uint)(protocol.uVersion + 1001);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_BILIBILI;
                         break;
                     case GameMainObject.Channels.SHAREJOY:
-                        protocol.uVersion = (uint)(protocol.uVersion + 2001);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_SHAREJOY;
                         break;
                     case GameMainObject.Channels.UC:
-                        protocol.uVersion = (uint)(protocol.uVersion + 3000);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_UC;
                         break;
                     case GameMainObject.Channels.BAIDU:
-                        protocol.uVersion = (uint)(protocol.uVersion + 4000);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_BAIDU;
                         break;
                     case GameMainObject.Channels.MI:
-                        protocol.uVersion = (uint)(protocol.uVersion + 5000);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_MI;
                         break;
                     case GameMainObject.Channels.CH360:
-                        protocol.uVersion = (uint)(protocol.uVersion + 6000);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_CH360;
                         break;
                     case GameMainObject.Channels.CH766:
-                        protocol.uVersion = (uint)(protocol.uVersion + 10000);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_CH766;
                         break;
                     case GameMainObject.Channels.PTBUS:
-                        protocol.uVersion = (uint)(protocol.uVersion + 11000);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_PTBUS;
                         break;
                     case GameMainObject.Channels.CH178:
-                        protocol.uVersion = (uint)(protocol.uVersion + 7001);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_CH178;
                         break;
                     case GameMainObject.Channels.SINA:
-                        protocol.uVersion = (uint)(protocol.uVersion + 8000);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_SINA;
                         break;
                     case GameMainObject.Channels.LJ:
-                        protocol.uVersion = (uint)(protocol.uVersion + 9001);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_LJ;
                         break;
                     case GameMainObject.Channels.WDJ:
-                        protocol.uVersion = (uint)(protocol.uVersion + 12000);
+                        protocol.uVersion += ALL_DEFINE.VERSION_CODE_CH_WDJ;
                         break;
                     default:
                         // 一般驗證不用調整版號
