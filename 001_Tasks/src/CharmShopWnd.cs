@@ -132,7 +132,7 @@ public class CharmShopWnd : GeneralWnd<CharmShopWnd>
         foreach( _SHOPDATA_ info in _SHOPDATA_.g_CharmList ) {
             // Dictionary.Add throws on a duplicate id, so two list entries sharing one id would
             // stop the build partway.
-            m_ShopObjList.Add( info.id, ShopObj.Create( mGrid.transform, info, new ShopObj.OpenSelectNumWnd( m_SelectNumWnd.SetData ), _SHOPDATA_.Currency.CHARM ) );
+            m_ShopObjList.Add( info.id, ShopObj.Create( mGrid.transform, info, m_SelectNumWnd.SetData, _SHOPDATA_.Currency.CHARM ) );
         }
         m_DragPanel.ResetPosition();
         // The drag panel is reset before the grid lays out the new children on its next update.

@@ -184,7 +184,7 @@ public class PvPReviewObj : MonoBehaviour
         else
         {
             // A zero or future interval is shown as zero seconds.
-            m_BeforeTime.text = string.Format(_STRINGDATA_.GetString(5266u), ((int)(0)));
+            m_BeforeTime.text = string.Format(_STRINGDATA_.GetString(5266u), 0);
         }
 
         if (m_ReviewData.bResult)

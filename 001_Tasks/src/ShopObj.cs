@@ -205,7 +205,7 @@ public class ShopObj : MonoBehaviour
                     m_ShopData.uPrice + GData.GetSting(102), m_ShopData.pName)
                     + "\n" + GData.GetSting(1229) + GData.PlayerParams.GetHeroLimit()
                     + "\n" + GData.GetSting(1230) + GData.PlayerParams.GetShopItemAddHeroLimit() + "/" + m_ShopData.nNumLimit,
-                new AlertYesNo.OnCallBack(this.BuyShopItem),
+                this.BuyShopItem,
                 null,
                 GData.GetSting(46),
                 GData.GetSting(47));
@@ -217,7 +217,7 @@ public class ShopObj : MonoBehaviour
                     m_ShopData.uPrice + GData.GetSting(102), m_ShopData.pName)
                     + "\n" + GData.GetSting(1229) + GData.PlayerParams.GetItemLimit()
                     + "\n" + GData.GetSting(1230) + GData.PlayerParams.GetShopItemAddItemLimit() + "/" + m_ShopData.nNumLimit,
-                new AlertYesNo.OnCallBack(this.BuyShopItem),
+                this.BuyShopItem,
                 null,
                 GData.GetSting(46),
                 GData.GetSting(47));
@@ -228,7 +228,7 @@ public class ShopObj : MonoBehaviour
                 string.Format(GData.GetSting(4923),
                     m_ShopData.uPrice + GData.GetSting(102),
                     "1" + GData.GetSting(4905) + m_ShopData.pName),
-            new AlertYesNo.OnCallBack(this.BuyShopItem),
+            this.BuyShopItem,
             null,
             GData.GetSting(46),
             GData.GetSting(47));
@@ -242,7 +242,7 @@ public class ShopObj : MonoBehaviour
                 string.Format(GData.GetSting(4923),
                     m_ShopData.uPrice + GData.GetSting(8228),
                     "1" + GData.GetSting(4905) + m_ShopData.pName),
-            new AlertYesNo.OnCallBack(this.BuyPvPShopItem),
+            this.BuyPvPShopItem,
             null,
             GData.GetSting(46),
             GData.GetSting(47));
@@ -255,7 +255,7 @@ public class ShopObj : MonoBehaviour
                     string.Format(GData.GetSting(4923),
                         m_ShopData.uPrice + GData.GetSting(8317),
                         "1" + GData.GetSting(4905) + m_ShopData.pName),
-                new AlertYesNo.OnCallBack(this.BuyPvEShopItem),
+                this.BuyPvEShopItem,
                 null,
                 GData.GetSting(46),
                 GData.GetSting(47));
